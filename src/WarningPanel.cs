@@ -1,0 +1,102 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Queues localization keys and shows them one at a time through a shared animated panel.
+/// </summary>
+public class WarningPanel : MonoBehaviour
+{
+    public static WarningPanel Shared;
+
+    public LanguageSetter LanguageSetter;
+    public float MessageTimer = 4f;
+
+    private Animator _animator;
+    private List<string> _messagesToShow;
+
+    private bool _isShowing;
+    
+
+    /// <summary>
+    /// A second instance destroys its object but still takes over Shared, so the last one to wake
+    /// is the one used.
+    /// </summary>
+    private void Awake()
+    {
+        if (Shared != null)
+        {
+            Destroy(gameObject);
+        }
+
+        Shared = this;
+
+        _animator = transform.GetComponent<Animator>();
+        _messagesToShow = new List<string>();
+    }
+
+    private void Update()
+    {
+        // A message arriving while one is on screen cancels the timer and hides the current one,
+        // then shows the next after half a second.
+        if (_messagesToShow.Count > 0)
+        {
+            if (_isShowing)
+            {
+                StopAllCoroutines();
+                StartCoroutine(ForceReset());
+            }
+            else
+            {
+                _isShowing = true;
+                ProcessMessage();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Adds a localization key, not display text; it is resolved through LanguageSetter when it
+    /// comes up for display.
+    /// </summary>
+    public static void ShowMessage(string message)
+    {
+        Shared._messagesToShow.Add(message);
+    }
+
+    private void ProcessMessage()
+    {
+        if (_messagesToShow.Count > 0)
+        {
+            LanguageSetter.DesiredString = _messagesToShow[0];
+            LanguageSetter.UpdateLabel();
+            _messagesToShow.RemoveAt(0);
+        }
+
+        _animator.SetBool("Show", true);
+
+        StartCoroutine(StartTimer());
+    }
+
+    private IEnumerator StartTimer()
+    {
+        yield return new WaitForSeconds(MessageTimer);
+        Finish();
+    }
+
+    /// <summary>
+    /// The 0.5 second wait lets the hide animation play before the next message is shown.
+    /// </summary>
+    private IEnumerator ForceReset()
+    {
+        Finish();
+        yield return new WaitForSeconds(0.5f);
+        _isShowing = true;
+        ProcessMessage();
+    }
+
+    private void Finish()
+    {
+        _animator.SetBool("Show", false);
+        _isShowing = false;
+    }
+}

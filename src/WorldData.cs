@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// One grid cell. World position is twice its index: X = 3 gives x = 6.
+/// </summary>
+[System.Serializable]
+public class WorldData
+{
+	public int X;
+	public int Z;
+	public TileType Status;
+	
+	public Vector3 position { get { return new Vector3 (X * 2, 0, Z * 2); } }
+	
+	public WorldData(int x, int z, TileType item)
+	{
+		X = x;
+		Z = z;
+		
+		// With None, Status keeps its field default.
+		if (item != TileType.None)
+		{
+			Status = item;
+		}
+	}
+}
