@@ -8,5 +8,6 @@ public enum AudioClipName
 	Dialog,
 	Money,
 	PopIn,
-	PopOut
+	PopOut,
+	ResidenceUpgrade
 }

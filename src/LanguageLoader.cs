@@ -32,17 +32,17 @@ public class LanguageLoader : MonoBehaviour
 
         Shared = this;
 
-        // With detection enabled, a Portuguese system language selects PT and any other language
-        // selects EN, overriding the inspector value.
+        // With detection enabled, a Portuguese system language selects Portugues and any other language
+        // selects English, overriding the inspector value.
         if (LanguageDetection)
         {
             if (Application.systemLanguage == SystemLanguage.Portuguese)
             {
-                CurrentLanguage = Language.PT;
+                CurrentLanguage = Language.Portugues;
             }
             else
             {
-                CurrentLanguage = Language.EN;
+                CurrentLanguage = Language.English;
             }
         }
         

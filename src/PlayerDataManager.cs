@@ -161,7 +161,7 @@ public class PlayerDataManager : MonoBehaviour
                             }
                         }
                     }
-                    else if (building[i].Type == BuildingType.Residential)
+                    else if (building[i].Type == BuildingType.Residence)
                     {
                         var residence = building[i].transform.GetComponent<Residence>();
                         if (residence != null)

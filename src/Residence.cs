@@ -76,7 +76,7 @@ public class Residence : MonoBehaviour {
 		this.Level++;
 		this._building.Animator.SetTrigger("UpgradeResidence");
 		
-		SoundEffectsManager.Shared.PlaySound(SoundList.ResidenceUpgrade);
+		SoundEffectsManager.Shared.PlaySound(AudioClipName.ResidenceUpgrade);
 		
 		// The village level is overwritten by this residence's level, not taken as a maximum.
 		BuilderManager.Shared.VillageLevel = this.Level;

@@ -17,8 +17,8 @@ public class WorldData
 		X = x;
 		Z = z;
 		
-		// With None, Status keeps its field default.
-		if (item != TileType.None)
+		// With Nothing, Status keeps its field default.
+		if (item != TileType.Nothing)
 		{
 			Status = item;
 		}
