@@ -103,8 +103,8 @@ public class Pool : MonoBehaviour
 			return null;
 		}
 		
-		// When no free item is left and the pool is not capped, it grows by one. The new item
-		// keeps UniqueID 0 and MyPool unset.
+		// When no free item is left and the pool is not capped, it grows by one, set up as
+		// PopulatePool sets its items.
 		GameObject obj = Instantiate (ItemPrefab, spawnPosition, Quaternion.identity) as GameObject;
 		
 	    if(obj == null)
@@ -118,6 +118,8 @@ public class Pool : MonoBehaviour
 		{
 			item = obj.AddComponent<PoolItem>();
 		}
+		item.UniqueID 	= ItensOnPool.Count;
+		item.MyPool 	= this;
 		ItensOnPool.Add(item);
 
 		item.InUse 					= true;
