@@ -150,11 +150,11 @@ public class Building : MonoBehaviour {
 		// Footprint is position ±2 per axis, clamped to the world, inclusive on both ends: at x=10
 		// it covers tiles 8 to 12 (five tiles).
 		int xStep = (int)this.transform.position.x - xDivider >= 0 ? (int)this.transform.position.x - xDivider : 0;
-		int xLimit = this.transform.position.x + xDivider <= WorldManager.Shared.WorldWidth ? (int)this.transform.position.x + xDivider : WorldManager.Shared.WorldWidth;
+		int xLimit = this.transform.position.x + xDivider < WorldManager.Shared.WorldWidth ? (int)this.transform.position.x + xDivider : WorldManager.Shared.WorldWidth - 1;
 		
 		int zDivider = 2;
 		int zStep = (int)this.transform.position.z - zDivider >= 0 ? (int)this.transform.position.z - zDivider : 0;
-		int zLimit = this.transform.position.z + zDivider <= WorldManager.Shared.WorldHeight ? (int)this.transform.position.z + zDivider : WorldManager.Shared.WorldHeight;
+		int zLimit = this.transform.position.z + zDivider < WorldManager.Shared.WorldHeight ? (int)this.transform.position.z + zDivider : WorldManager.Shared.WorldHeight - 1;
 		
 		for (int i = xStep; i <= xLimit; i++)
 		{
@@ -204,11 +204,11 @@ public class Building : MonoBehaviour {
 	{
 		int xDivider = 2;
 		int xStep = (int)this.transform.position.x - xDivider >= 0 ? (int)this.transform.position.x - xDivider : 0;
-		int xLimit = this.transform.position.x + xDivider <= WorldManager.Shared.WorldWidth ? (int)this.transform.position.x + xDivider : WorldManager.Shared.WorldWidth;
+		int xLimit = this.transform.position.x + xDivider < WorldManager.Shared.WorldWidth ? (int)this.transform.position.x + xDivider : WorldManager.Shared.WorldWidth - 1;
 
 		int zDivider = 2;
 		int zStep = (int)this.transform.position.z - zDivider >= 0 ? (int)this.transform.position.z - zDivider : 0;
-		int zLimit = this.transform.position.z + zDivider <= WorldManager.Shared.WorldHeight ? (int)this.transform.position.z + zDivider : WorldManager.Shared.WorldHeight;
+		int zLimit = this.transform.position.z + zDivider < WorldManager.Shared.WorldHeight ? (int)this.transform.position.z + zDivider : WorldManager.Shared.WorldHeight - 1;
 		
 		for (int i = xStep; i <= xLimit; i++)
 		{

@@ -126,10 +126,10 @@ public class Resource : MonoBehaviour
 		// The box reaches 2 units each side, clamped to the world edges, and both ends are
 		// inclusive: x = 10 covers 8 to 12.
 		int minX = (transform.position.x - 2 >= 0) ? (int)transform.position.x - 2 : 0;
-		int maxX = (transform.position.x + 2 <= WorldManager.Shared.WorldWidth) ? (int)transform.position.x + 2 : WorldManager.Shared.WorldWidth;
+		int maxX = (transform.position.x + 2 < WorldManager.Shared.WorldWidth) ? (int)transform.position.x + 2 : WorldManager.Shared.WorldWidth - 1;
 		
 		int minZ = (transform.position.z - 2 >= 0) ? (int)transform.position.z - 2 : 0;
-		int maxZ = (transform.position.z + 2 <= WorldManager.Shared.WorldHeight) ? (int)transform.position.z + 2 : WorldManager.Shared.WorldHeight;
+		int maxZ = (transform.position.z + 2 < WorldManager.Shared.WorldHeight) ? (int)transform.position.z + 2 : WorldManager.Shared.WorldHeight - 1;
 
 		TileType currentTileType = WorldManager.Shared.GetWorldData((int) transform.position.x, (int) transform.position.z).Status;
 		
@@ -161,10 +161,10 @@ public class Resource : MonoBehaviour
 	private void RemoveResourceFromWorld()
 	{
 		int minX = (transform.position.x - 2 >= 0) ? (int)transform.position.x - 2 : 0;
-		int maxX = (transform.position.x + 2 <= WorldManager.Shared.WorldWidth) ? (int)transform.position.x + 2 : WorldManager.Shared.WorldWidth;
+		int maxX = (transform.position.x + 2 < WorldManager.Shared.WorldWidth) ? (int)transform.position.x + 2 : WorldManager.Shared.WorldWidth - 1;
 		
 		int minZ = (transform.position.z - 2 >= 0) ? (int)transform.position.z - 2 : 0;
-		int maxZ = (transform.position.z + 2 <= WorldManager.Shared.WorldHeight) ? (int)transform.position.z + 2 : WorldManager.Shared.WorldHeight;
+		int maxZ = (transform.position.z + 2 < WorldManager.Shared.WorldHeight) ? (int)transform.position.z + 2 : WorldManager.Shared.WorldHeight - 1;
 		
 		for (int i = minX; i <= maxX; i++)
 		{
