@@ -212,6 +212,7 @@ public class Movement : MonoBehaviour
             return current.x >= 0 && current.x < WorldManager.Shared.WorldWidth &&
                    current.z >= 0 && current.z < WorldManager.Shared.WorldHeight;
         }
-        return data.Status != TileType.BlockMovement;
+        // The same tiles the Pathfinder refuses, so no search starts for a target it cannot reach.
+        return data.Status != TileType.BlockMovement && data.Status != TileType.BlockBuilding;
     }
 }

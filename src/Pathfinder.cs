@@ -150,6 +150,8 @@ public class Pathfinder : MonoBehaviour
 
     private bool IsValidTile(Vector3 current)
     {
+        // Bounds first: the grid has no tile outside the world to read.
+        if (current.x < 0 || current.x >= WorldManager.Shared.WorldWidth || current.z < 0 || current.z >= WorldManager.Shared.WorldHeight) return false;
         WorldData data = WorldManager.Shared.GetWorldData((int) current.x, (int) current.z);
         if (data == null)
         {
