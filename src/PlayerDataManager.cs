@@ -99,6 +99,8 @@ public class PlayerDataManager : MonoBehaviour
         UpdateProductionAndConsumationLevel();
         Data.PlayMusic = SoundEffectsManager.Shared.PlayMusic;
         Data.PlayAudios = SoundEffectsManager.Shared.PlayAudioEffects;
+        Data.ShowTutorial = TutorialSystem.Shared.ShowTutorial;
+        Data.CurrentTutorial = TutorialSystem.Shared.CurrentTutorial;
 
         BinaryFormatter bf = new BinaryFormatter();
         FileStream file = File.Create(Application.persistentDataPath + Path.DirectorySeparatorChar + _fileName);
