@@ -33,7 +33,7 @@ namespace UnityEngine
         {
             get
             {
-                dataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "village-game");
+                dataPath ??= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "village-game");
                 Directory.CreateDirectory(dataPath);
                 return dataPath;
             }
