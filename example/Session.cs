@@ -242,6 +242,9 @@ namespace Example
             Say("resources: " + bar.YellowText.text + " " + bar.GreenText.text + " " + bar.BlueText.text);
             Say("population: " + bar.PopulationText.text);
             Say("popularity: " + Pct(bar.PopularitySlider.fillAmount));
+            var fps = UnityEngine.Object.FindObjectsOfType<HudFPS>().FirstOrDefault();
+            if (fps != null && Active(fps.gameObject) && Scenes.Windows.Any(w => w.Root == fps.transform.parent.gameObject && w.Shown()))
+                Say("frame counter: " + fps.Text.text);
             foreach (var w in Scenes.Windows)
             {
                 if (!w.Print || !Active(w.Root) || !w.Shown()) continue;
