@@ -126,6 +126,7 @@ namespace Example
             var box = g.AddComponent<BoxCollider>();
             box.size = new Vector3(6f, 4f, 6f);   // touched from the nearest free tile only in build mode
             r.NormalMesh = Go("Normal", g.transform).transform;
+            if (type == ResourceType.Green) r.NormalMesh.gameObject.AddComponent<TreeWindEffect>();   // trees sway
             r.DepletedMesh = Go("Depleted", g.transform).transform;
             r.DepletedMesh.gameObject.SetActive(false);
             g.SetActive(false);
