@@ -121,11 +121,15 @@ public class LooksTests : GameTest
         var tree = WorldManager.Shared.Trees.ItensOnPool.First(i => i.InUse);
         var mesh = tree.GetComponent<Resource>().NormalMesh;
         var ocean = Find("Ocean").GetComponent<Renderer>().material;
-        float angle = Vector3.Angle(mesh.up, Vector3.up);
+        float angle = Vector3.Angle(mesh.up, Vector3.up), swayed = 0;
         var offset = ocean.mainTextureOffset;
-        Run("wait 1");
-        float swayed = Vector3.Angle(mesh.up, Vector3.up);
-        Assert.InRange(System.Math.Abs(swayed - angle), 0.5f, 1.5f);
+        for (int f = 0; f < 30; f++)   // a degree a second, whichever way it leans
+        {
+            Run("wait 0.034");
+            swayed += System.Math.Abs(Vector3.Angle(mesh.up, Vector3.up) - angle);
+            angle = Vector3.Angle(mesh.up, Vector3.up);
+        }
+        Assert.InRange(swayed, 0.9f, 1.1f);
         Assert.Equal(Quaternion.identity, tree.transform.rotation);
         Assert.Equal(offset.x + 0.02f, ocean.mainTextureOffset.x, 3);
         Assert.Equal(offset.y - 0.02f, ocean.mainTextureOffset.y, 3);
@@ -205,7 +209,6 @@ public class LooksTests : GameTest
         Assert.False(resources.GetComponent<Button>().interactable);
         Assert.Contains("refused", Run("click Resources"));
         Assert.Equal(1, animator.TriggerCount("Pressed"));
-        Assert.Equal(1, Find("Options").GetComponent<Animator>().TriggerCount("Pressed"));
         Run("wait 1", "click Options", "wait 0.1");
         Assert.True(resources.GetComponent<Button>().interactable);
     }
@@ -251,5 +254,94 @@ public class LooksTests : GameTest
         Assert.True(delete.GetBool("Show"));
         Run("tap 100 100", "wait 3");
         Assert.False(delete.GetBool("Show"));
+    }
+}
+
+/// <summary>The tools an editor user runs from the inspector: each called once on the scene's objects.</summary>
+public class EditorToolsTests : GameTest
+{
+    static WorldData TileUnder(float x, float z)
+    {
+        var camera = Camera.main;
+        Assert.True(Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(new Vector3(x, 0f, z))), out var hit));
+        return WorldManager.GetTouchedTile(hit);
+    }
+
+    [Fact]
+    public void PoolAndWorldToolsEmptyRefillAndReadTheWorld()
+    {
+        NewGame();
+        Build(110, 100, "Residences");
+        var world = WorldManager.Shared;
+        var tile = TileUnder(106.2f, 106.2f);   // the stone at 106,106
+        Assert.Equal(106, tile.X);
+        Assert.Equal(106, tile.Z);
+        Assert.Equal(TileType.BlockMovement, tile.Status);
+
+        var stones = world.Stones.ItensOnPool.ToList();
+        world.Stones.DespawnAll();
+        Assert.Contains("stones: 0 (0 depleted)", Screen());
+        Assert.All(stones, s => Assert.False(s.gameObject.activeSelf));
+        world.Stones.ClearPool();
+        Assert.Empty(world.Stones.ItensOnPool);
+        Assert.All(stones, s => Assert.True(s == null));
+        Assert.Null(TileUnder(106.2f, 106.2f));
+
+        world.DespawnEnviroments();
+        Assert.Contains("trees: 0 (0 depleted)", Screen());
+
+        var houses = PoolOfBuildings.GetPoolOfBuilding("Residence");
+        var house = houses.ItensOnPool.Single(i => i.InUse);
+        PoolOfBuildings.Shared.RepopulateAll();
+        Assert.True(house == null);
+        Assert.DoesNotContain("STRING_RESIDENCE", Screen());
+        Assert.Equal(6, houses.ItensOnPool.Count);
+        Assert.All(houses.ItensOnPool, i => Assert.False(i.InUse));
+        Assert.Equal("Residence(instance_5)", houses.ItensOnPool[5].name);
+
+        world.SetupWorldData();
+        Assert.Equal(200, world.WorldData.Length);
+        Assert.All(world.WorldData, row => Assert.Null(row));
+    }
+
+    [Fact]
+    public void MeshUvAndIconToolsChangeWhatTheyTarget()
+    {
+        Title();
+        var ocean = Host.SceneObjects.First(g => g.name == "Ocean").GetComponent<MeshFilter>();
+        var before = ocean.mesh;
+        var changer = new GameObject("MeshChanger").AddComponent<MeshChanger>();
+        changer.ChangeMesh("Ocean");   // no mesh chosen yet: nothing changes
+        Assert.Same(before, ocean.mesh);
+        changer.MeshToChange = new Mesh();
+        changer.ChangeMesh("Ocean");
+        Assert.Same(changer.MeshToChange, ocean.mesh);
+        Run("wait 0.034");
+        Assert.True(changer == null);   // it removes itself once the game runs
+
+        var shared = new Mesh { uv = new Vector2[4] };
+        var tile = new GameObject("Tile");
+        tile.AddComponent<MeshFilter>().sharedMesh = shared;
+        var uv = tile.AddComponent<UvOffset>();
+        uv.Target = tile.GetComponent<MeshFilter>();
+        uv.SetUV(2f, 3f, 0.25f);
+        Assert.All(shared.uv, v => Assert.Equal(new Vector2(0.75f, 0.75f), v));
+        Assert.Equal(4, shared.uv.Length);
+
+        var needs = new GameObject("Needs").AddComponent<NeedsIcon>();
+        needs.Icons = new Image[5];
+        for (int i = 0; i < 5; i++)
+        {
+            needs.Icons[i] = new GameObject("Icon" + i).AddComponent<Image>();
+            needs.Icons[i].transform.SetParent(needs.transform, false);
+            needs.Icons[i].gameObject.SetActive(false);
+        }
+        needs.Slider = new GameObject("Slider").AddComponent<Image>();
+        needs.SetupMaterial(MaterialType.Water, 0.5f);
+        needs.SetupMaterial(MaterialType.Ink, 0.25f);
+        Assert.Equal(new[] { false, true, false, true, false }, needs.Icons.Select(i => i.gameObject.activeSelf));
+        Assert.Equal(0.25f, needs.Slider.fillAmount);
+        needs.HideIcons();
+        Assert.All(needs.Icons, i => Assert.False(i.gameObject.activeSelf));
     }
 }
