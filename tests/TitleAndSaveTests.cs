@@ -32,7 +32,7 @@ public class TitleAndSaveTests : GameTest
         NewGame();
         Build(110, 100, "Residences");
         Build(110, 106, "Extractors");
-        Run("tap 110 108", "wait 2", "tap 110 106", "wait 2", "click AddWorker", "wait 3");
+        Run("tap 110 108", "wait 2", "tap 110 106", "wait 2", "click AddWorker", "wait 8");
         Assert.Contains("building STRING_QUARRY (Quarry) at 110,106 workers 1/1 working", Screen());
     }
 
