@@ -278,10 +278,10 @@ namespace Example
             for (int i = 0; i < 5; i++)
             {
                 residencePanel.Sliders[i] = Img(rp, GoodsNames[i], Kind.Fill);
-                residencePanel.BlankSlots[i] = Img(rp, "Blank" + i).gameObject;
+                residencePanel.BlankSlots[i] = Img(rp, "Blank" + i, Kind.Icon, "blank").gameObject;
             }
             residencePanel.Stars = new GameObject[3];
-            for (int i = 0; i < 3; i++) residencePanel.Stars[i] = Img(rp, "Star" + (i + 1)).gameObject;
+            for (int i = 0; i < 3; i++) residencePanel.Stars[i] = Img(rp, "Star" + (i + 1), Kind.Icon, "star").gameObject;
             var upgrade = Btn(rp, "Upgrade", "STRING_UPGRADE", Act.BlockedWhenPaused, () => residencePanel.Upgrade());
             upgrade.gameObject.SetActive(false);
             residencePanel.UpgradeButton = upgrade.gameObject;
