@@ -117,9 +117,10 @@ public class Workplace : MonoBehaviour
         if (workers == null)
             workers = new List<Citizen>(this.MaxWorkers);
 
-        // A full workplace silently ignores the citizen, whose Workplace stays unchanged.
+        // A full workplace turns the citizen away, back to the idle ones, its Workplace unchanged.
         if (workers.Count == this.MaxWorkers)
         {
+            CitizenManager.FireCitizen(citizen);
             return;
         }
         
