@@ -153,7 +153,6 @@ public class EconomyTests : GameTest
 
         for (int i = 0; i < 16 && farmer.Stamina > 0; i++) Run("wait 1");
         Assert.Equal(0, farmer.Stamina);
-        Assert.Equal(3, baker.Stamina);
         Assert.IsType<StateMoving>(StateOf(farmer));
         Assert.True(Shown(farmer));
         Assert.Contains("building STRING_FARM (Farm) at 104,100 workers 1/2 idle", Screen());
@@ -165,6 +164,7 @@ public class EconomyTests : GameTest
         int rested = farmer.Stamina;
         Run("wait 10");
         Assert.InRange(farmer.Stamina - rested, 18, 20);
+        Assert.Equal(3, baker.Stamina);   // 16 s and more at a factory: no stamina lost
 
         farmer.Stamina = farmer.MaxStamina - 2;
         for (int i = 0; i < 40 && StateOf(farmer) is StateResting; i++) Run("wait 0.0334");
