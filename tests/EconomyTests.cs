@@ -379,9 +379,9 @@ public class EconomyTests : GameTest
         Assert.Contains("RateLabel=\"Storage\"", screen);
         Assert.DoesNotContain("Water=\"7\"", screen);
 
-        Run("click CloseResources");
+        Run("click CloseResources", "wait 0.1");
         Assert.True(TouchControls.Shared.BlockInput);
-        Run("wait 0.2");
+        Run("wait 0.1");
         Assert.False(TouchControls.Shared.BlockInput);
         Assert.DoesNotContain("window ResourcesWindow", Screen());
         Run("tap 100 100", "wait 3");
