@@ -58,7 +58,8 @@ public class EconomyTests : GameTest
         Assert.Equal(home.Level + 1, citizens.Count);
         Assert.All(citizens, c => Assert.Same(home, c.Residence));
         Assert.Contains("population: 2 / 2", Screen());
-        Assert.All(citizens, c => Assert.True(Vector3.Distance(c.transform.position, new Vector3(108f, 0.5f, 100f)) <= 4.1f));
+        for (int i = 0; i < 2; i++)   // at its spawn point, or a roll or two away on a first wander
+            Assert.True(Vector3.Distance(citizens[i].transform.position, home.CitizensSpawnPoint[i].position) <= 2.9f);
 
         var start = citizens.Select(c => c.transform.position).ToList();
         var moved = new bool[2];
