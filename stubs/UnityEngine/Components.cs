@@ -25,15 +25,13 @@ namespace UnityEngine
             if (value && !was) Fire(name);
         }
 
-        // A trigger reads true (GetBool) once set, until ResetTrigger.
+        // A trigger reads true (GetBool) once set.
         public void SetTrigger(string name)
         {
             values[name] = true;
             counts[name] = TriggerCount(name) + 1;
             Fire(name);
         }
-
-        public void ResetTrigger(string name) => values[name] = false;
 
         public void AddEvent(string parameter, string function, float delay = 0f) => events.Add((parameter, function, delay));
 

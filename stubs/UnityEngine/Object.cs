@@ -89,20 +89,6 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            Collect(transform, found, includeInactive);
-            return found.ToArray();
-        }
-
-        static void Collect<T>(Transform t, List<T> found, bool includeInactive)
-        {
-            if (!includeInactive && !t.gameObject.activeH) return;
-            foreach (var c in t.gameObject.components) if (c is T x) found.Add(x);
-            foreach (var ch in t.children) Collect(ch, found, includeInactive);
-        }
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         internal Component AddComponent(Type type)
@@ -146,7 +132,6 @@ namespace UnityEngine
         public override string name { get => gameObject?.name; set => gameObject.name = value; }
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
         // State copied by Instantiate for the stand-in's own component types.
         internal virtual void CopyFrom(Component source) { }

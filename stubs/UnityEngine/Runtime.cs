@@ -55,12 +55,6 @@ namespace UnityEngine
         public static AsyncOperation LoadLevelAsync(int index) => Host.RequestLevelAsync(index);
     }
 
-    public static class Screen
-    {
-        public static int width => Host.Width;
-        public static int height => Host.Height;
-    }
-
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
