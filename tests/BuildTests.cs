@@ -10,9 +10,6 @@ using Xunit;
 
 public class BuildTests : GameTest
 {
-    static Building At(int x, int z) =>
-        Object.FindObjectsOfType<Building>().Single(b => b.transform.position.x == x && b.transform.position.z == z);
-
     static TileType Tile(int x, int z) => WorldManager.Shared.GetWorldData(x, z)?.Status ?? TileType.Nothing;
 
     static int[] Stock => ResourcesManager.Shared.CurrentResources;
@@ -133,7 +130,7 @@ public class BuildTests : GameTest
         Assert.Equal(TileType.Building, Tile(112, 102));
         Assert.Equal(TileType.Nothing, Tile(113, 100));
         Assert.Equal(TileType.Nothing, Tile(110, 103));
-        var record = PlayerDataManager.Shared.Data.ActiveBuildings[At(110, 100).UniqueID];
+        var record = PlayerDataManager.Shared.Data.ActiveBuildings[At<Building>(110, 100).UniqueID];
         Assert.Equal("Residence", record.BuildingName);
         Assert.Equal((110f, 100f), (record.BuildingPosition.x, record.BuildingPosition.z));
     }
@@ -187,12 +184,12 @@ public class BuildTests : GameTest
         Build(110, 106, "Extractors");      // a quarry beside the stone at 106,106
         Build(102, 90, "Extractors", 1);    // a woodcutter beside the tree at 98,90
         Assert.Contains("building STRING_QUARRY (Quarry) at 110,106", Screen());
-        var quarry = At(110, 106).GetComponent<Extractor>();
+        var quarry = At<Building>(110, 106).GetComponent<Extractor>();
         var stone = quarry.CurrentResource;
         Assert.Equal((106f, 106f), (stone.transform.position.x, stone.transform.position.z));
         Assert.False(stone.GetComponent<Collider>().enabled);
         Assert.Same(stone.PoolItem, WorldManager.Shared.Stones.ItensOnPool[quarry.CurrentResourceIndex]);
-        var woodcutter = At(102, 90).GetComponent<Extractor>();
+        var woodcutter = At<Building>(102, 90).GetComponent<Extractor>();
         var tree = woodcutter.CurrentResource;
         Assert.Equal((98f, 90f), (tree.transform.position.x, tree.transform.position.z));
         Assert.False(tree.GetComponent<Collider>().enabled);
@@ -242,7 +239,7 @@ public class BuildTests : GameTest
         Build(110, 100, "Residences");
         Build(110, 92, "Factories", 1);     // a bakery
         Run("tap 110 100", "wait 3");
-        var house = At(110, 100);
+        var house = At<Building>(110, 100);
         var screen = Screen();
         Assert.Contains("window ResidencePanel: Title=\"House\" Food=0% Drink=0% Faith=0% Blank2=blank Education=0% Blank3=blank"
             + " Culture=0% Blank4=blank Star1=star" + System.Environment.NewLine, screen);
@@ -261,7 +258,7 @@ public class BuildTests : GameTest
         Assert.False(house.Animator.GetBool("Selected"));
         Assert.Contains("window WorkersPanel: Title=\"Workers\" Workers=0%", screen);
         Assert.Contains("window GoodsProducerPanel: Title=\"Bakery\" MaterialIcon=Grain", screen);
-        Assert.True(At(110, 92).Animator.GetBool("Selected"));
+        Assert.True(At<Building>(110, 92).Animator.GetBool("Selected"));
 
         Run("tap 90 110", "wait 8");
         screen = Screen();
@@ -282,7 +279,7 @@ public class BuildTests : GameTest
         NewGame();
         Build(110, 100, "Residences");
         Build(116, 92, "Producers", 1);     // a farm, upkeep 2
-        var farm = At(116, 92);
+        var farm = At<Building>(116, 92);
         int balance = ResourcesManager.Shared.YellowBalance;
         Run("tap 116 92", "wait 2", "click AddWorker", "wait 10");
         var screen = Screen();
@@ -361,7 +358,7 @@ public class BuildTests : GameTest
         foreach (var (x, z) in new[] { (110, 100), (104, 100), (116, 100), (110, 92), (104, 92), (116, 92), (124, 106) })
             Assert.DoesNotContain("error", Build(x, z, "Residences"));
         Assert.Equal(7, Screen().Split('\n').Count(l => l.StartsWith("building STRING_RESIDENCE")));
-        var seventh = At(124, 106).PoolItem;
+        var seventh = At<Building>(124, 106).PoolItem;
         Assert.Equal(7, PoolOfBuildings.GetPoolOfBuilding("Residence").ItensOnPool.Count);
 
         Assert.DoesNotContain("error", Run("background", "wait 1"));

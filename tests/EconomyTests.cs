@@ -11,9 +11,6 @@ using Xunit;
 
 public class EconomyTests : GameTest
 {
-    static T At<T>(float x, float z) where T : Component =>
-        Object.FindObjectsOfType<T>().First(c => c.transform.position.x == x && c.transform.position.z == z);
-
     static int[] Goods => ResourcesManager.Shared.CurrentGoods;
     static int[] Materials => ResourcesManager.Shared.CurrentRawMaterial;
     static State StateOf(Citizen c) => c.GetComponent<Brain>().CurrentState;

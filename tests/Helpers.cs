@@ -2,6 +2,7 @@
 // commands, with its own temporary persistent data path.
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Example;
 using Xunit;
@@ -26,6 +27,10 @@ public abstract class GameTest : IDisposable
     }
 
     protected string SavePath => Path.Combine(Dir, "gameSave.dat");
+
+    /// <summary>The one active T standing at x,z.</summary>
+    protected static T At<T>(float x, float z) where T : UnityEngine.Component =>
+        UnityEngine.Object.FindObjectsOfType<T>().Single(c => c.transform.position.x == x && c.transform.position.z == z);
 
     /// <summary>Runs the commands in order and returns all they printed.</summary>
     protected string Run(params string[] commands)
