@@ -161,7 +161,7 @@ namespace Example
         }
 
         /// <summary>The children every building has: Mesh, Warnings, ProductionIcons.</summary>
-        static Transform BuildingChildren(GameObject g, bool icons = true)
+        static void BuildingChildren(GameObject g, bool icons = true)
         {
             var mesh = Go("Mesh", g.transform);
             mesh.AddComponent<Animator>();
@@ -184,7 +184,6 @@ namespace Example
                 pi.Blue = Rgb(0.5f, 0.6f, 0.8f);
                 pi.ResourceIcon = new Sprite { name = "Resource" };
             }
-            return mesh.transform;
         }
 
         static void BuildMonolith()
@@ -205,12 +204,10 @@ namespace Example
 
         // ---- the building roster ----
 
-        static BuilderManager manager;
         static PoolOfBuildings buildingPools;
 
         static void BuildRoster(BuilderManager bm, PoolOfBuildings pob)
         {
-            manager = bm;
             buildingPools = pob;
             Transform C(string name) => Go(name, bm.transform).transform;
             bm.ResidencesBuildings = C("Residences");
@@ -264,8 +261,8 @@ namespace Example
             Factory("Theatre", "STRING_THEATRE", bm.Lvl3FactoriesBuildings, 400, 150, 200, -5, 3, GoodsType.Culture, 2, 30f, 0, 0, 0, 1, 2);
 
             // Extractors, built beside a tree or a stone.
-            Extractor("Woodcutter", "STRING_WOODCUTTER", 120, 40, 40, -1, ResourceType.Green, 5, 10f);
-            Extractor("Quarry", "STRING_QUARRY", 120, 60, 20, -1, ResourceType.Grey, 5, 12f);
+            Extractor("Woodcutter", "STRING_WOODCUTTER", bm.ExtractorsBuildings, 120, 40, 40, -1, ResourceType.Green, 5, 10f);
+            Extractor("Quarry", "STRING_QUARRY", bm.ExtractorsBuildings, 120, 60, 20, -1, ResourceType.Grey, 5, 12f);
         }
 
         /// <summary>
@@ -332,14 +329,14 @@ namespace Example
             Finish(g, container);
         }
 
-        static void Extractor(string name, string key, int yellow, int green, int grey, int upkeep, ResourceType type, int amount, float seconds)
+        static void Extractor(string name, string key, Transform container, int yellow, int green, int grey, int upkeep, ResourceType type, int amount, float seconds)
         {
             var g = Prefab(name, key, BuildingType.Workshop, yellow, green, grey, upkeep);
             var e = g.AddComponent<Extractor>();
             e.MaxWorkers = 1;
             e.ResourceToExtract = new ResourceToExtract { Type = type, Amount = amount, ExtractionTime = seconds };
             e.Warnings = g.transform.FindChild("Warnings").GetComponent<Warning>();
-            Finish(g, manager.ExtractorsBuildings);
+            Finish(g, container);
         }
     }
 }

@@ -1,5 +1,5 @@
 // A plain stand-in for the Unity engine (state only), written for the game's scripts in src/:
-// Time, Application, Screen, Input and touches, and coroutines with their yield instructions.
+// Time, Application, Input and touches, and coroutines with their yield instructions.
 using System;
 using System.Collections;
 using System.Collections.Generic;
