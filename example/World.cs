@@ -25,12 +25,18 @@ namespace Example
         {
             var parts = new WorldParts();
 
-            // The tile grid, as Unity's loader gives it: every tile present, status Nothing.
+            // The tile grid, as Unity's loader gives it: every tile present, status Nothing, but the
+            // monolith's footprint (Building's own 2 tiles each side), which the editor saved as Building
+            // since no pool spawns the monolith.
             world.WorldData = new WorldArray[200];
             for (int x = 0; x < 200; x++)
             {
                 world.WorldData[x] = new WorldArray();
-                for (int z = 0; z < 200; z++) world.WorldData[x].Row[z] = new WorldData(x, z, TileType.Nothing);
+                for (int z = 0; z < 200; z++)
+                {
+                    bool monolith = Math.Abs(x - MonolithX) <= 2 && Math.Abs(z - MonolithZ) <= 2;
+                    world.WorldData[x].Row[z] = new WorldData(x, z, monolith ? TileType.Building : TileType.Nothing);
+                }
             }
 
             // The player, its grid overlay and the camera rig that follows it.

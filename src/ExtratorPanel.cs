@@ -65,7 +65,7 @@ public class ExtratorPanel : MonoBehaviour
 			DepletedPanel.SetActive(hasResources == false);
 			
 			// Regeneration progress as a percentage, e.g. 15 of 60 seconds shows 25%.
-			if(DepletedPanel.activeSelf == true)
+			if(DepletedPanel.activeSelf == true && _extractor.CurrentResource != null)
 				DepletedLabel.text = LanguageLoader.GetString("STRING_DEPLETED") + ": " + (int)((_extractor.CurrentResource.RegenerationTime / _extractor.CurrentResource.TimeToRegenerate) * 100.0f) + "%";
 		}
 	}

@@ -17,6 +17,10 @@ public class HudFPS : MonoBehaviour
 
     void Update()
     {
+        // A paused frame (timeScale 0) passes no time and is left out of the count.
+        if (Time.deltaTime == 0f)
+            return;
+
         timeleft -= Time.deltaTime;
         // Sums scaled instantaneous rates, e.g. 0.02 seconds at timeScale 1 adds 50.
         accum += Time.timeScale / Time.deltaTime;

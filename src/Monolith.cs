@@ -32,6 +32,8 @@ public class Monolith : Workplace {
 	
 	void Update ()
 	{
+		if (GameManager.Shared == null || !GameManager.IsRunning) return;
+		
 		if (this.Progress <= 1f)
 			if (MaxWorkers > 0 && this.onWork.Count > 0)
 				this.UpdateExploration();

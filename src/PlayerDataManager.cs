@@ -62,7 +62,7 @@ public class PlayerDataManager : MonoBehaviour
 
     void OnApplicationPause(bool pauseStatus)
     {
-        if (pauseStatus)
+        if (pauseStatus && GameManager.CurrentGameCondition == GameCondition.Running)
         {
             StopAllCoroutines();
             SaveGame();

@@ -37,8 +37,8 @@ public class WarningPanel : MonoBehaviour
 
     private void Update()
     {
-        // A message arriving while one is on screen cancels the timer and hides the current one,
-        // then shows the next after half a second.
+        // A message arriving while one is on screen cancels the timer and hides the current one;
+        // the next frame shows the next one with a timer of its own.
         if (_messagesToShow.Count > 0)
         {
             if (_isShowing)
@@ -84,14 +84,12 @@ public class WarningPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// The 0.5 second wait lets the hide animation play before the next message is shown.
+    /// Hides the current message; Update shows the next one on the following frame.
     /// </summary>
     private IEnumerator ForceReset()
     {
         Finish();
-        yield return new WaitForSeconds(0.5f);
-        _isShowing = true;
-        ProcessMessage();
+        yield break;
     }
 
     private void Finish()

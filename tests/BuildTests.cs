@@ -65,7 +65,7 @@ public class BuildTests : GameTest
         Assert.DoesNotContain("preview:", screen);
         Assert.False(Player.PlayerMovement.Locked);
 
-        // Beside the tree at 98,90, then on a house built at 110,100.
+        // Beside the tree at 98,90, on a house built at 110,100, then on the monolith.
         Run("tap 100 90", "wait 3", "swipe up", "wait 1");
         screen = Screen();
         Assert.Equal(Says(CantBuild), Warning(screen));
@@ -76,6 +76,10 @@ public class BuildTests : GameTest
         screen = Screen();
         Assert.Equal(Says(CantBuild), Warning(screen));
         Assert.Contains("player: tile 110,100 build mode: no", screen);
+        Run("wait 4", "tap 90 110", "wait 8", "swipe up", "wait 1");
+        screen = Screen();
+        Assert.Equal(Says(CantBuild), Warning(screen));
+        Assert.Contains("player: tile 90,110 build mode: no", screen);
     }
 
     [Fact]
@@ -227,9 +231,13 @@ public class BuildTests : GameTest
         Assert.Equal(60, tree.GetCurrentAmount());
         Assert.False(woodcutter.Warnings.ExclamationStatus);
 
-        // Deleting the woodcutter gives the tree back.
-        Run("click DeleteBuilding", "wait 1");
+        // Deleting the woodcutter gives the tree back; its closing panel reads no resource.
+        var stderr = System.Console.Error;
+        var errors = new StringWriter();
+        System.Console.SetError(errors);
+        try { Run("click DeleteBuilding", "wait 1"); } finally { System.Console.SetError(stderr); }
         Assert.True(tree.GetComponent<Collider>().enabled);
+        Assert.Equal("", errors.ToString());
     }
 
     [Fact]

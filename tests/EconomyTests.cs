@@ -445,7 +445,9 @@ public class EconomyTests : GameTest
     public void PopularityReachingZeroWhileRunningLosesTheGame()
     {
         var home = House();
-        Run("wait 10");
+        Run("tap 90 110", "wait 8", "click AddWorker", "wait 10");
+        var monolith = Object.FindObjectsOfType<Monolith>().Single();
+        Assert.True(monolith.Progress > 0f);
         Assert.True(File.Exists(SavePath));
 
         Run("click Options", "wait 1");
@@ -464,5 +466,10 @@ public class EconomyTests : GameTest
         Assert.Contains("popularity: 0%", screen);
         Assert.Contains("window LoseWindow: GameOver=", screen);
         Assert.False(File.Exists(SavePath));
+
+        monolith.Progress = 0.9999f;   // a lost game digs no further and is not won
+        Run("wait 1");
+        Assert.Equal(0.9999f, monolith.Progress);
+        Assert.Contains("condition: Lose, paused: yes", Screen());
     }
 }

@@ -157,7 +157,7 @@ public class TitleAndSaveTests : GameTest
 
         Restart();
         Assert.Contains("resources: 1500 1500 1500", Screen());
-        Run("click LoadGame", "wait 0.5");
+        Run("background", "click LoadGame", "wait 0.5");   // the title saves nothing over the village
         Assert.Contains("window Loading: Loading=\"Loading...\"", Screen());
         Run("wait 0.6");
         var after = Screen();
@@ -266,6 +266,8 @@ public class TitleAndSaveTests : GameTest
         Assert.Contains("window WarningPanel", Screen());
         Run("wait 0.6");
         Assert.DoesNotContain("window WarningPanel", Screen());
+        Run("tap 100 100", "wait 0.4");   // the next one runs one timer, no leftover of the last
+        Assert.Contains("window WarningPanel", Screen());
     }
 
     [Fact]
@@ -307,9 +309,11 @@ public class TitleAndSaveTests : GameTest
     }
 
     [Fact]
-    public void TheFrameCounterShowsThirtyFramesASecondAtFullSpeed()
+    public void TheFrameCounterShowsThirtyFramesASecondAtFullSpeedAndLeavesPausedFramesOut()
     {
         NewGame();
+        Assert.Contains("frame counter: " + 30f.ToString("0.00") + " FPS", Screen());
+        Run("click Options", "wait 2", "click Options", "wait 0.6");
         Assert.Contains("frame counter: " + 30f.ToString("0.00") + " FPS", Screen());
     }
 }
