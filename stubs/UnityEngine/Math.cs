@@ -33,23 +33,17 @@ namespace UnityEngine
             return current + d / m * maxDistanceDelta;
         }
 
-        // Critically damped spring (the formula Unity documents for SmoothDamp), maxSpeed unlimited.
+        // One frame of a critically damped spring pulling toward the target, solved exactly:
+        // offset(t) = (offset + (velocity + rate * offset) * t) * e^(-rate * t). From rest it closes
+        // in without passing the target, to under a tenth of the distance after smoothTime.
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
         {
-            float dt = Time.deltaTime;
-            smoothTime = Math.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime, k = omega * dt;
-            float exp = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
-            Vector3 change = current - target, originalTo = target;
-            Vector3 temp = (currentVelocity + omega * change) * dt;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            Vector3 output = target + (change + temp) * exp;
-            if (Dot(originalTo - current, output - originalTo) > 0f)
-            {
-                output = originalTo;
-                currentVelocity = dt > 0f ? (output - originalTo) / dt : zero;
-            }
-            return output;
+            float t = Time.deltaTime, rate = 4f / Math.Max(0.001f, smoothTime);
+            float decay = (float)Math.Exp(-rate * t);
+            Vector3 offset = current - target;
+            Vector3 slope = currentVelocity + offset * rate;
+            currentVelocity = (currentVelocity - slope * (rate * t)) * decay;
+            return target + (offset + slope * t) * decay;
         }
 
         public static float Angle(Vector3 from, Vector3 to)
@@ -66,8 +60,9 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-        // Unity's == is approximate; Equals and GetHashCode are exact (dictionary keys).
-        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+        // == allows for float rounding (points closer than 0.00001 are equal); Equals and GetHashCode
+        // are exact (dictionary keys).
+        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 0.00001f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public bool Equals(Vector3 o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z);
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
@@ -94,7 +89,7 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        public static bool operator ==(Vector2 a, Vector2 b) { float dx = a.x - b.x, dy = a.y - b.y; return dx * dx + dy * dy < 9.99999944E-11f; }
+        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 0.00001f;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
@@ -161,7 +156,8 @@ namespace UnityEngine
             return new Vector3(v.x + q.w * tx + q.y * tz - q.z * ty, v.y + q.w * ty + q.z * tx - q.x * tz, v.z + q.w * tz + q.x * ty - q.y * tx);
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w > 0.999999f;
+        // The same rotation, q or -q, to within float rounding.
+        public static bool operator ==(Quaternion a, Quaternion b) => Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > 1f - 0.00001f;
         public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
         public bool Equals(Quaternion o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
         public override bool Equals(object o) => o is Quaternion q && Equals(q);
@@ -176,11 +172,9 @@ namespace UnityEngine
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
         public static Color white => new Color(1f, 1f, 1f, 1f);
 
-        public static bool operator ==(Color x, Color y)
-        {
-            float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
-            return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
-        }
+        // Channels that differ by less than 0.00001 each count as the same colour.
+        public static bool operator ==(Color x, Color y) =>
+            Math.Abs(x.r - y.r) < 0.00001f && Math.Abs(x.g - y.g) < 0.00001f && Math.Abs(x.b - y.b) < 0.00001f && Math.Abs(x.a - y.a) < 0.00001f;
         public static bool operator !=(Color x, Color y) => !(x == y);
         public bool Equals(Color o) => r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
         public override bool Equals(object o) => o is Color c && Equals(c);
