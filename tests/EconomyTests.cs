@@ -48,7 +48,7 @@ public class EconomyTests : GameTest
     }
 
     [Fact]
-    public void ANewResidenceBringsLevelPlusOneCitizensWhoWanderLeavingTrailsThatFade()
+    public void ANewResidenceBringsLevelPlusOneCitizensWhoWander()
     {
         var home = House();
         var citizens = CitizenManager.Shared.ActiveCitizens.ToList();
@@ -60,24 +60,12 @@ public class EconomyTests : GameTest
 
         var start = citizens.Select(c => c.transform.position).ToList();
         var moved = new bool[2];
-        var trails = CitizenManager.Shared.TrailPool;
-        var since = new Dictionary<PoolItem, float>();
-        int spawned = 0;
         for (int i = 0; i < 300; i++)
         {
             Run("wait 0.1");
             for (int c = 0; c < 2; c++) moved[c] |= citizens[c].transform.position != start[c];
-            foreach (var t in trails.ItensOnPool)
-            {
-                if (!t.InUse) since.Remove(t);
-                else if (!since.ContainsKey(t)) { since[t] = Time.time; spawned++; }
-                else Assert.True(Time.time - since[t] < 2.3f, "a trail did not fade back into its pool");
-            }
         }
         Assert.True(moved[0] && moved[1]);
-        Assert.True(spawned >= 4);
-        Assert.Equal(40, trails.ItensOnPool.Count);
-        Assert.All(trails.ItensOnPool.Where(t => !t.InUse), t => Assert.False(t.gameObject.activeSelf));
     }
 
     [Fact]
@@ -387,7 +375,7 @@ public class EconomyTests : GameTest
     }
 
     [Fact]
-    public void TheResourcesWindowOpensOnlyInARunningGameWithNoPanelAndCountsAtTutorialStepSeven()
+    public void TheResourcesWindowOpensOnlyInARunningGameWithNoPanel()
     {
         Title();
         ResourcesWindow.Shared.OpenPanel();
@@ -397,22 +385,6 @@ public class EconomyTests : GameTest
         Build(110, 100, "Residences");
         Run("tap 110 100", "wait 3", "click Resources");
         Assert.False(ResourcesWindow.IsOpened);
-
-        Run("tap 110 92", "wait 4");
-        var tutorial = TutorialSystem.Shared;
-        tutorial.ShowTutorial = true;
-        tutorial.CurrentTutorial = 5;
-        Run("click Resources", "click CloseResources");
-        Assert.False(ResourcesWindow.TutorialFlag);
-
-        tutorial.CurrentTutorial = 6;
-        tutorial.StartTutorial();
-        Run("wait 1.5");
-        Assert.Contains("tutorial: Open the resources window, then close it again.", Screen());
-        Run("click Resources", "wait 0.2", "click CloseResources");
-        Assert.True(ResourcesWindow.TutorialFlag);
-        Run("wait 0.1");
-        Assert.Equal(7, tutorial.CurrentTutorial);
     }
 
     [Fact]

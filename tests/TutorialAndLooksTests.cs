@@ -52,7 +52,9 @@ public class TutorialTests : GameTest
     {
         StartTutorial();
         // Closing the resources window counts only at its own step.
-        Run("click Resources", "wait 0.5", "click CloseResources", "wait 1.5");
+        Run("click Resources", "wait 0.5", "click CloseResources");
+        Assert.False(ResourcesWindow.TutorialFlag);
+        Run("wait 1.5");
         Assert.Contains("tutorial: " + Step(1), Screen());
 
         Run("tap 110 100", "wait 3");
@@ -78,7 +80,9 @@ public class TutorialTests : GameTest
 
         Run("tap 104 96", "wait 2", "click Resources", "wait 0.5");
         Assert.Contains("tutorial: " + Step(7), Screen());
-        Run("click CloseResources", "wait 0.1");
+        Run("click CloseResources");
+        Assert.True(ResourcesWindow.TutorialFlag);
+        Run("wait 0.1");
         Assert.Equal(7, TutorialSystem.Shared.CurrentTutorial);
         Assert.True(TutorialSystem.Shared.ShowTutorial);
         // The last step closes as soon as it opens, and the tutorial is off.
@@ -166,7 +170,8 @@ public class LooksTests : GameTest
         Assert.NotNull(trail);
         Assert.InRange(frame - spawned, 59, 62);   // the fade clip lasts 2 s
         Assert.False(trail.InUse);
-        Assert.False(trail.gameObject.activeSelf);
+        Assert.Equal(40, trails.Count);
+        Assert.All(trails.Where(t => !t.InUse), t => Assert.False(t.gameObject.activeSelf));
     }
 
     [Fact]
