@@ -300,7 +300,7 @@ public class TitleAndSaveTests : GameTest
         Run("language Portugues", "wait 0.1");
         var screen = Screen();
         Assert.Contains("window IntroMenu: NewGameLabel=\"Novo Jogo\"", screen);
-        var setters = Object.FindObjectsOfType<LanguageSetter>().Where(s => s.enabled && s.gameObject.activeInHierarchy && s.DesiredString != "");
+        var setters = Object.FindObjectsOfType<LanguageSetter>().Where(s => s.enabled && s.DesiredString != "");
         Assert.All(setters, s => Assert.NotEqual("STRING_NOT_FOUND", s.GetComponent<Text>().text));
 
         WarningPanel.ShowMessage("WARNING_NOT_IN_THE_TABLE");

@@ -88,14 +88,12 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material own;
-        public bool enabled { get; set; } = true;
         // This renderer's own material.
         public Material material { get => own ??= new Material(); set => own = value; }
 
         internal override void CopyFrom(Component s)
         {
             var o = (Renderer)s;
-            enabled = o.enabled;
             own = o.own is null ? null : new Material(o.own);
         }
     }
@@ -105,13 +103,12 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Color color { get; set; } = Color.white;
-        public Sprite sprite { get; set; }
 
         internal override void CopyFrom(Component s)
         {
             base.CopyFrom(s);
             var o = (SpriteRenderer)s;
-            color = o.color; sprite = o.sprite;
+            color = o.color;
         }
     }
 

@@ -161,7 +161,7 @@ namespace UnityEngine
             if (b.msgs.Awake != null) Call(b.msgs.Awake, b);
         }
 
-        // Recomputes activeInHierarchy below `go`; newly active objects awake (unless Loading),
+        // Recomputes the active-in-hierarchy flag (activeH) below `go`; newly active objects awake (unless Loading),
         // newly inactive ones stop their coroutines and drop pending animation events.
         internal static void RefreshActive(GameObject go)
         {

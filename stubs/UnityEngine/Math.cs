@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
         internal static Vector3 one => new Vector3(1f, 1f, 1f);
@@ -58,7 +57,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         // == allows for float rounding (points closer than 0.00001 are equal); Equals and GetHashCode
         // are exact (dictionary keys).
@@ -67,7 +65,6 @@ namespace UnityEngine
         public bool Equals(Vector3 o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z);
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
     public struct Vector2 : IEquatable<Vector2>
@@ -88,7 +85,6 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
         public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 0.00001f;
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
@@ -96,7 +92,6 @@ namespace UnityEngine
         public bool Equals(Vector2 o) => x.Equals(o.x) && y.Equals(o.y);
         public override bool Equals(object o) => o is Vector2 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
     public struct Quaternion : IEquatable<Quaternion>
@@ -156,20 +151,13 @@ namespace UnityEngine
             return new Vector3(v.x + q.w * tx + q.y * tz - q.z * ty, v.y + q.w * ty + q.z * tx - q.x * tz, v.z + q.w * tz + q.x * ty - q.y * tx);
         }
 
-        // The same rotation, q or -q, to within float rounding.
-        public static bool operator ==(Quaternion a, Quaternion b) => Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > 1f - 0.00001f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
         public bool Equals(Quaternion o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
-        public override bool Equals(object o) => o is Quaternion q && Equals(q);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-        public override string ToString() => $"({x:F5}, {y:F5}, {z:F5}, {w:F5})";
     }
 
     public struct Color : IEquatable<Color>
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
         public static Color white => new Color(1f, 1f, 1f, 1f);
 
         // Channels that differ by less than 0.00001 each count as the same colour.
@@ -179,7 +167,6 @@ namespace UnityEngine
         public bool Equals(Color o) => r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
         public override bool Equals(object o) => o is Color c && Equals(c);
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
     public struct Ray

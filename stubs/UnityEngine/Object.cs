@@ -25,7 +25,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
         public override bool Equals(object o) => ReferenceEquals(this, o) || (o is null && destroyed);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name + " (" + GetType().Name + ")";
 
         public static void Destroy(Object obj) => Host.DestroyLater(obj);
         public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
@@ -56,7 +55,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeSelf => _activeSelf;
-        public bool activeInHierarchy => activeH;
 
         public GameObject(string name, params Type[] components) : this(name, true, null, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
@@ -168,8 +166,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+        public RangeAttribute(float min, float max) { }
     }
 
     public static class Debug

@@ -54,13 +54,11 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Transform transform => collider.transform;
-        public GameObject gameObject => collider.gameObject;
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Collider collider { get; internal set; }
         public Transform transform => collider?.transform;
     }
@@ -154,7 +152,7 @@ namespace UnityEngine
                 if (!Slab(o.x, d.x, c.x - h.x, c.x + h.x, ref near, ref far) || !Slab(o.y, d.y, c.y - h.y, c.y + h.y, ref near, ref far)
                     || !Slab(o.z, d.z, c.z - h.z, c.z + h.z, ref near, ref far) || near < 0f || near >= best) continue;
                 best = near;
-                hitInfo = new RaycastHit { point = o + d * near, distance = near, collider = col };
+                hitInfo = new RaycastHit { point = o + d * near, collider = col };
             }
             return !float.IsPositiveInfinity(best);
         }

@@ -24,7 +24,7 @@ namespace UnityEngine
         }
     }
 
-    public enum SystemLanguage { English, Portuguese, Unknown }
+    public enum SystemLanguage { English, Portuguese }
 
     public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
@@ -55,7 +55,7 @@ namespace UnityEngine
         public static AsyncOperation LoadLevelAsync(int index) => Host.RequestLevelAsync(index);
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {

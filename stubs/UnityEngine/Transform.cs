@@ -56,8 +56,6 @@ namespace UnityEngine
         }
         public Transform FindChild(string n) => Find(n);
 
-        public void SetParent(Transform p) => SetParent(p, true);
-
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, parentT)) return;
