@@ -44,7 +44,7 @@ public class WarningPanel : MonoBehaviour
             if (_isShowing)
             {
                 StopAllCoroutines();
-                StartCoroutine(ForceReset());
+                Finish();
             }
             else
             {
@@ -81,15 +81,6 @@ public class WarningPanel : MonoBehaviour
     {
         yield return new WaitForSeconds(MessageTimer);
         Finish();
-    }
-
-    /// <summary>
-    /// Hides the current message; Update shows the next one on the following frame.
-    /// </summary>
-    private IEnumerator ForceReset()
-    {
-        Finish();
-        yield break;
     }
 
     private void Finish()
