@@ -22,6 +22,7 @@ public class BuildPanel : MonoBehaviour
         if (Shared != null)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         Shared = this;

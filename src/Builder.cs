@@ -47,6 +47,7 @@ public class Builder : MonoBehaviour
         if (Shared != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         Shared = this;

@@ -53,6 +53,7 @@ public class BuilderManager : MonoBehaviour
         if (Shared != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         Shared = this;

@@ -16,6 +16,7 @@ public class ButtonBuild : MonoBehaviour
         if (Shared != null)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         Shared = this;

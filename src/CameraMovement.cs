@@ -43,10 +43,11 @@ public class CameraMovement : MonoBehaviour
 
     private void Awake()
     {
-        // A second instance destroys its own object, yet still overwrites Shared below.
+        // A second instance destroys its own object and leaves Shared as it is.
         if (Shared != null)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         Shared = this;

@@ -11,6 +11,7 @@ public class DeleteBuildingButton : MonoBehaviour
         if (Shared != null)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         Shared = this;

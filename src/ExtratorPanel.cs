@@ -33,7 +33,10 @@ public class ExtratorPanel : MonoBehaviour
 	void Awake()
 	{
 		if(Shared != null)
+		{
 			Destroy(gameObject);
+			return;
+		}
 		
 		Shared = this;
 	}

@@ -69,10 +69,12 @@ public class GameManager : MonoBehaviour {
 	/// </summary>
 	void Awake () {
 		
-		// A second copy destroys its own object, but execution continues and still overwrites
-		// Shared below.
+		// A second copy destroys its own object and leaves Shared as it is.
 		if(Shared != null)
+		{
 			Destroy(gameObject);
+			return;
+		}
 
 		Shared = this;
 

@@ -41,7 +41,10 @@ public class GoodsProducerPanel : MonoBehaviour
 	void Awake()
 	{
 		if(Shared != null)
+		{
 			Destroy(gameObject);
+			return;
+		}
 		
 		Shared = this;
 	}

@@ -28,6 +28,7 @@ public class LanguageLoader : MonoBehaviour
         if (Shared != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         Shared = this;

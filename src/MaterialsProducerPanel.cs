@@ -35,7 +35,10 @@ public class MaterialsProducerPanel : MonoBehaviour
 	void Awake()
 	{
 		if(Shared != null)
+		{
 			Destroy(gameObject);
+			return;
+		}
 		
 		Shared = this;
 	}

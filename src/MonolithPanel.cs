@@ -29,7 +29,10 @@ public class MonolithPanel : MonoBehaviour
 	void Awake()
 	{
 		if(Shared != null)
+		{
 			Destroy(gameObject);
+			return;
+		}
 		
 		Shared = this;
 	}

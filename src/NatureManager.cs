@@ -21,7 +21,10 @@ public class NatureManager : MonoBehaviour {
 	void Awake ()
 	{
 		if(Shared != null)
+		{
 			Destroy(gameObject);
+			return;
+		}
 		
 		Shared = this;
 		_resources = new List<Resource>();

@@ -16,6 +16,7 @@ public class Pathfinder : MonoBehaviour
         if (Shared != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         Shared = this;

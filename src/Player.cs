@@ -21,10 +21,11 @@ public class Player : MonoBehaviour
 	
 	private void Awake()
 	{	
-		// A second instance destroys its own object, but Shared is still reassigned to it below.
+		// A second instance destroys its own object and leaves Shared as it is.
 		if (Shared != null)
 		{
 			Destroy (gameObject);
+			return;
 		}
 		
 		Shared = this;

@@ -27,6 +27,7 @@ public class PlayerDataManager : MonoBehaviour
         if (Shared != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         Shared = this;

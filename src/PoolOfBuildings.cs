@@ -15,6 +15,7 @@ public class PoolOfBuildings : MonoBehaviour
 		if (Shared != null)
 		{
 			Destroy (this.gameObject);
+			return;
 		}
 		
 		Shared = this;

@@ -46,6 +46,7 @@ public class PopularityManager : MonoBehaviour {
         if (Shared != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         Shared = this;

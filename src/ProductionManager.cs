@@ -37,7 +37,10 @@ public class ProductionManager : MonoBehaviour {
 	void Awake ()
 	{
 		if(Shared != null)
+		{
 			Destroy(gameObject);
+			return;
+		}
 
 		Shared = this;
 	}

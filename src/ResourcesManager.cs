@@ -126,7 +126,10 @@ public class ResourcesManager : MonoBehaviour
     void Awake()
     {
         if (Shared != null)
+        {
             Destroy(gameObject);
+            return;
+        }
 
         Shared = this;
         _residences = new List<Residence>();

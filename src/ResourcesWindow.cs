@@ -46,13 +46,14 @@ public class ResourcesWindow : MonoBehaviour
     private WindowHUD _windowHUD;
 
     /// <summary>
-    /// A duplicate destroys its object but still replaces Shared with itself.
+    /// A duplicate destroys its object and leaves Shared as it is.
     /// </summary>
     private void Awake()
     {
         if (Shared != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         Shared = this;

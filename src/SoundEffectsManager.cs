@@ -54,6 +54,7 @@ public class SoundEffectsManager : MonoBehaviour
 		if(Shared != null)
 		{
 			Destroy(gameObject);
+			return;
 		}
 
 		Shared = this;

@@ -21,6 +21,7 @@ public class StructuresManager : MonoBehaviour {
         if(Shared != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         Shared = this;

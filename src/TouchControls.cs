@@ -35,6 +35,7 @@ public class TouchControls : MonoBehaviour
 		if (Shared != null)
 		{
 			Destroy (gameObject);
+			return;
 		}
 		
 		Shared = this;

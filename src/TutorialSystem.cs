@@ -36,6 +36,7 @@ public class TutorialSystem : MonoBehaviour
 		if (Shared != null)
 		{
 			Destroy (gameObject);
+			return;
 		}
 		
 		Shared = this;

@@ -11,6 +11,7 @@ public class UniqueIDSystem : MonoBehaviour
         if (Shared != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         Shared = this;

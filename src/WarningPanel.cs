@@ -19,7 +19,7 @@ public class WarningPanel : MonoBehaviour
     
 
     /// <summary>
-    /// A second instance destroys its object but still takes over Shared, so the last one to wake
+    /// A second instance destroys its object and leaves Shared as it is, so the first one to wake
     /// is the one used.
     /// </summary>
     private void Awake()
@@ -27,6 +27,7 @@ public class WarningPanel : MonoBehaviour
         if (Shared != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         Shared = this;

@@ -27,7 +27,10 @@ public class WorkerManager : MonoBehaviour
 	void Awake()
 	{
         if (Shared != null)
+        {
             Destroy(gameObject);
+            return;
+        }
 
         Shared = this;
 	}

@@ -30,10 +30,11 @@ public class WorkersPanel : MonoBehaviour
 
     private void Awake()
     {
-        // A second copy destroys its own object, but Shared is still reassigned to it below.
+        // A second copy destroys its own object and leaves Shared as it is.
         if (Shared != null)
         {
             Destroy(gameObject);
+            return;
         }
         Shared = this;
     }

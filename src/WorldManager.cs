@@ -48,6 +48,7 @@ public class WorldManager : MonoBehaviour
       if(Shared != null)
   		{
   			Destroy(gameObject);
+  			return;
   		}
 
   		Shared = this;

@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 public class StartTests : GameTest
@@ -22,6 +23,21 @@ public class StartTests : GameTest
         Assert.Contains("condition: Running, paused: no", screen);
         Assert.Contains("resources: 1500 1500 1500", screen);
         Assert.Contains("player: tile 110,100", screen);
+    }
+
+    [Fact]
+    public void AManagerWakingWhileOneRunsDestroysItselfAndLeavesTheFirstShared()
+    {
+        Title();
+        var shared = new Func<UnityEngine.MonoBehaviour>[] { () => BuilderManager.Shared, () => SoundEffectsManager.Shared, () => GoodsProducerPanel.Shared };
+        foreach (var get in shared)
+        {
+            var first = get();
+            var copy = UnityEngine.Object.Instantiate(first.gameObject);
+            Run("wait 0.034");
+            Assert.True(copy == null);
+            Assert.Same(first, get());
+        }
     }
 
     [Fact]
