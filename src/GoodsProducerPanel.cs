@@ -149,6 +149,11 @@ public class GoodsProducerPanel : MonoBehaviour
 	{
 		_materialsIndexes.Clear();
 		
+		for(int i = 0; i < MaterialsSlots.Length; i++)
+		{
+			MaterialsSlots[i].gameObject.SetActive(false);
+		}
+		
 		int count = 0;
 		
 		// Shows at most three materials, the number of slots, keyed by material type in demand

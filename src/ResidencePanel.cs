@@ -70,6 +70,11 @@ public class ResidencePanel : MonoBehaviour
 	{
 		// Hides one blank slot per demanded good at the current level; Level is 1-based. Stars
 		// show the level, up to three.
+		for(int i = 0; i < BlankSlots.Length; i++)
+		{
+			BlankSlots[i].SetActive(true);
+		}
+		
 		for(int i = 0; i < _residence.Consumer.Demands[_residence.Level - 1].GoodsDemands.Length; i++)
 		{
 			BlankSlots[i].SetActive(false);

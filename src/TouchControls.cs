@@ -114,12 +114,11 @@ public class TouchControls : MonoBehaviour
 						
 			        case TouchPhase.Stationary:
 						_endPosition = touch.position;		
-						break;
+						goto case TouchPhase.Moved;
 					
 					case TouchPhase.Moved:							
 						_endPosition = touch.position;
-						// Hold time grows only while the finger moves; a stationary finger adds
-						// nothing.
+						// Hold time grows while the finger stays down, moving or still.
 						_elapsedTime += Time.deltaTime;
 					
 						if (_elapsedTime >= MinTimeToHold)

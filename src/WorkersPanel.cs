@@ -72,6 +72,8 @@ public class WorkersPanel : MonoBehaviour
         {
             return;
         }
+        // Cancels a pending close, so it does not clear the workplace opened now.
+        StopAllCoroutines();
         _currentWorkplace = workplace;
 
         UpdateWorkersCount();

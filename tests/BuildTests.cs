@@ -267,6 +267,13 @@ public class BuildTests : GameTest
         Assert.Contains("window WorkersPanel: Title=\"Workers\" Workers=0%", screen);
         Assert.Contains("window GoodsProducerPanel: Title=\"Bakery\" MaterialIcon=Grain", screen);
         Assert.True(At<Building>(110, 92).Animator.GetBool("Selected"));
+        // Closed and opened on another workplace within its 0.05 s close delay, the workers panel
+        // keeps the new one.
+        var monolith = Object.FindObjectsOfType<Monolith>().Single();
+        WorkerManager.Shared.ClosePanels(At<Workplace>(110, 92));
+        WorkerManager.Shared.OpenPanels(monolith);
+        Run("wait 0.1");
+        Assert.Same(monolith, WorkerManager.Shared.CurrentWorkplace);
 
         Run("tap 90 110", "wait 8");
         screen = Screen();
