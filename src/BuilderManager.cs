@@ -84,7 +84,8 @@ public class BuilderManager : MonoBehaviour
     public void SetCategory(int category)
     {
         _currentCategory = category;
-        _currentBuildingIndex = 0;
+        // ShowNextBuilding steps forward first, so the category opens on its first building.
+        _currentBuildingIndex = -1;
         ShowNextBuilding();
     }
 

@@ -92,27 +92,27 @@ public class BuildTests : GameTest
 
         const string well = "window BuildPanel: Title=\"Well\" Description=\"3 Water / min\" Cost=\"2 Gold / min\" Yellow=\"150\" Green=\"60\" Grey=\"60\"";
         const string farm = "window BuildPanel: Title=\"Farm\" Description=\"3 Grain / min\"";
-        Run("click Producers", "wait 1");
-        Assert.Contains(well, Screen());
-        Assert.Contains("preview: STRING_WELL at 110,100 blocked: no", Screen());
-        Run("swipe right", "wait 1");
+        Run("click Producers", "wait 1");   // a category opens on its first building
         Assert.Contains(farm, Screen());
+        Assert.Contains("preview: STRING_FARM at 110,100 blocked: no", Screen());
+        Run("swipe right", "wait 1");
+        Assert.Contains(well, Screen());
         // A second change within the half-second cooldown is ignored.
         Run("click Next", "wait 0.2", "click Next", "wait 1");
-        Assert.Contains(well, Screen());
-        Run("click Previous", "wait 1");
         Assert.Contains(farm, Screen());
-        Run("swipe left", "wait 1");
+        Run("click Previous", "wait 1");
         Assert.Contains(well, Screen());
+        Run("swipe left", "wait 1");
+        Assert.Contains(farm, Screen());
 
-        Run("click Factories", "wait 1");
+        Run("click Factories", "wait 1", "swipe right", "wait 1");
         Assert.Contains("window BuildPanel: Title=\"Brewery\" Description=\"3 Drink / min\""
             + " Cost=\"3 Gold / min | 1 Grain / min | 2 Water / min\" Yellow=\"200\" Green=\"100\" Grey=\"80\"", Screen());
 
         // An extractor with no resource in reach, and a house that cannot be paid, are tinted.
         Run("click Extractors", "wait 1");
-        Assert.Contains("window BuildPanel: Title=\"Quarry\" Description=\"5 Stone / min\" Cost=\"1 Gold / min\"", Screen());
-        Assert.Contains("preview: STRING_QUARRY at 110,100 blocked: yes", Screen());
+        Assert.Contains("window BuildPanel: Title=\"Woodcutter\" Description=\"5 Wood / min\" Cost=\"1 Gold / min\"", Screen());
+        Assert.Contains("preview: STRING_WOODCUTTER at 110,100 blocked: yes", Screen());
         Stock[0] = 99;
         Run("click Residences", "wait 1");
         Assert.Contains("preview: STRING_RESIDENCE at 110,100 blocked: yes", Screen());
@@ -168,11 +168,11 @@ public class BuildTests : GameTest
         Assert.Equal(Says(CantBuild), Warning(Screen()));
         // A woodcutter beside the stone at 106,106.
         Run("swipe down", "wait 4");
-        Build(110, 106, "Extractors", 1);
+        Build(110, 106, "Extractors");
         Assert.Equal(Says("This building can't use that resource"), Warning(Screen()));
         // An extractor with no resource in reach.
         Run("swipe down", "wait 4");
-        Build(110, 100, "Extractors");
+        Build(110, 100, "Extractors", 1);
         var screen = Screen();
         Assert.Equal(Says(CantBuild), Warning(screen));
         Assert.Contains("resources: 1500 1500 1500", screen);
@@ -185,8 +185,8 @@ public class BuildTests : GameTest
     {
         NewGame();
         Build(110, 100, "Residences");
-        Build(110, 106, "Extractors");      // a quarry beside the stone at 106,106
-        Build(102, 90, "Extractors", 1);    // a woodcutter beside the tree at 98,90
+        Build(110, 106, "Extractors", 1);   // a quarry beside the stone at 106,106
+        Build(102, 90, "Extractors");       // a woodcutter beside the tree at 98,90
         Assert.Contains("building STRING_QUARRY (Quarry) at 110,106", Screen());
         var quarry = At<Building>(110, 106).GetComponent<Extractor>();
         var stone = quarry.CurrentResource;
@@ -245,7 +245,7 @@ public class BuildTests : GameTest
     {
         NewGame();
         Build(110, 100, "Residences");
-        Build(110, 92, "Factories", 1);     // a bakery
+        Build(110, 92, "Factories");        // a bakery
         Run("tap 110 100", "wait 3");
         var house = At<Building>(110, 100);
         var screen = Screen();
@@ -293,7 +293,7 @@ public class BuildTests : GameTest
     {
         NewGame();
         Build(110, 100, "Residences");
-        Build(116, 92, "Producers", 1);     // a farm, upkeep 2
+        Build(116, 92, "Producers");        // a farm, upkeep 2
         var farm = At<Building>(116, 92);
         int balance = ResourcesManager.Shared.YellowBalance;
         Run("tap 116 92", "wait 2", "click AddWorker", "wait 10");

@@ -35,7 +35,7 @@ public class EconomyTests : GameTest
     Residence HouseAndFarm()
     {
         var home = House();
-        Build(104, 100, "Producers", 1);
+        Build(104, 100, "Producers");
         return home;
     }
 
@@ -128,7 +128,7 @@ public class EconomyTests : GameTest
     public void AWorkerTiresOutsideAFactoryGoesHomeRestsHiddenAndComesBack()
     {
         var home = HouseAndFarm();
-        Build(104, 92, "Factories", 1);
+        Build(104, 92, "Factories");
         Staff(104, 100, 1);
         Staff(104, 92, 1);
         Run("wait 6");
@@ -194,7 +194,7 @@ public class EconomyTests : GameTest
     public void AFactoryWaitsWithItsWarningWithoutMaterialsAndProducesWithThem()
     {
         House();
-        Build(104, 100, "Factories", 1);
+        Build(104, 100, "Factories");
         Staff(104, 100, 1);
         Run("wait 25");
         var bakery = At<GoodsProducer>(104, 100);
@@ -280,9 +280,9 @@ public class EconomyTests : GameTest
         Run("click CloseUpgradeWindow");
         Assert.DoesNotContain("window UpgradeWindow", Screen());
 
-        Run("tap 110 92", "wait 5", "swipe up", "wait 1", "click Producers", "wait 1", "swipe right", "wait 1");
+        Run("tap 110 92", "wait 5", "swipe up", "wait 1", "click Producers", "wait 1", "swipe left", "wait 1");
         Assert.Contains("preview: STRING_PAPER_MILL", Screen());
-        Run("click Factories", "wait 1", "swipe right", "wait 1");
+        Run("click Factories", "wait 1", "swipe left", "wait 1");
         Assert.Contains("preview: STRING_TEMPLE", Screen());
     }
 
@@ -306,12 +306,12 @@ public class EconomyTests : GameTest
 
         Run("tap 110 92", "wait 5", "swipe up", "wait 1", "click Producers", "wait 1");
         var seen = new List<string>();
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < 4; i++)
         {
             seen.Add(Screen().Split('\n').First(l => l.StartsWith("preview:")).Split(' ')[1]);
             Run("swipe right", "wait 1");
         }
-        Assert.Equal(new[] { "STRING_WELL", "STRING_PAPER_MILL", "STRING_FARM" }, seen);
+        Assert.Equal(new[] { "STRING_FARM", "STRING_WELL", "STRING_PAPER_MILL", "STRING_FARM" }, seen);
     }
 
     [Fact]

@@ -31,7 +31,7 @@ public class TitleAndSaveTests : GameTest
     {
         NewGame();
         Build(110, 100, "Residences");
-        Build(110, 106, "Extractors");
+        Build(110, 106, "Extractors", 1);
         Run("tap 110 108", "wait 2", "tap 110 106", "wait 2", "click AddWorker", "wait 8");
         Assert.Contains("building STRING_QUARRY (Quarry) at 110,106 workers 1/1 working", Screen());
     }

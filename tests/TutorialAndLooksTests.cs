@@ -72,7 +72,7 @@ public class TutorialTests : GameTest
         Run("tap 110 100", "wait 2.5");
         Assert.Contains("tutorial: " + Step(6), Screen());
 
-        Build(104, 100, "Producers");
+        Build(104, 100, "Producers", 1);
         Run("tap 104 100", "wait 2");
         Assert.Contains("tutorial: " + Step(6), Screen());
         Run("click AddWorker", "wait 1.5");
@@ -179,7 +179,7 @@ public class LooksTests : GameTest
     {
         NewGame();
         Build(110, 100, "Residences");
-        Build(104, 100, "Producers");
+        Build(104, 100, "Producers", 1);
         var well = UnityEngine.Object.FindObjectsOfType<Workplace>().First(w => w.GetComponent<Monolith>() == null);
         var mesh = well.transform.FindChild("Mesh");
         var particles = mesh.GetComponent<ParticleSystem>();
