@@ -127,9 +127,9 @@ public class Building : MonoBehaviour {
 		{
 			if (goodsConsumer.Demands[0].GoodsDemands[i] > 0)
 			{
-				// Only demand index 0 skips the line break; a non-zero first demand at a later
-				// index still starts with one.
-				if (i != 0) this._costDescription += "\n";
+				// Only demand index 0 with no upkeep line before it skips the line break; a non-zero
+				// first demand at a later index still starts with one.
+				if (i != 0 || YellowExpense != 0) this._costDescription += "\n";
 				this._costDescription += goodsConsumer.Demands[0].GoodsDemands[i] + " " +  LanguageLoader.GetString(Goods.ConvertToString((GoodsType)i)) + " / min"; 
 			}
 		}

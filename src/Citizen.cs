@@ -23,7 +23,8 @@ public class Citizen : MonoBehaviour
         MovementComponent = transform.GetComponent<Movement>();
 
         _poolItem = transform.GetComponent<PoolItem>();
-        // Reset runs on every pool spawn, so MaxStamina is taken from the current Stamina value.
+        _maxStamina = Stamina;
+        // Reset runs on every pool spawn, so a reused citizen starts again with full stamina.
         _poolItem.OnSpawnDelegate += Reset;
     }
 
@@ -35,7 +36,7 @@ public class Citizen : MonoBehaviour
 
     public void Reset()
     {
-        _maxStamina = this.Stamina;
+        this.Stamina = _maxStamina;
         // Resting hides the mesh, so a reused citizen must show it again.
         this.transform.FindChild("Mesh").gameObject.SetActive(true);
     }

@@ -73,6 +73,8 @@ public class Extractor : Workplace {
 		// A resource of the wrong type is ignored and the previous assignment kept.
 		if (resource.ResourceType == this.ResourceToExtract.Type)
 		{
+			if (this._currentResource != null)
+				this._currentResource.GetComponent<Collider>().enabled = true;
 			this._currentResource = resource;
 			// The stored index is the resource's slot in its pool, used by LoadExtractorData to
 			// reassign it after loading.

@@ -53,7 +53,7 @@ public class Pathfinder : MonoBehaviour
 
                 if ((int)pos.x == (int)endPoint.x && (int)pos.z == (int)endPoint.z)
                 {
-                    return FinalPath(endPoint);
+                    return FinalPath(pos);
                 }
                 openList.Remove(currentTile);
                 closedList.Add(currentTile);

@@ -219,11 +219,13 @@ public class PlayerDataManager : MonoBehaviour
             catch (Exception e)
             {
                 Debug.Log(e.Message);
+                file.Close();
                 File.Delete(Application.persistentDataPath + Path.DirectorySeparatorChar + _fileName);
                 data = null;
             }
             finally
             {
+                file.Close();
                 if (data != null)
                 {
                     if (data.GameVersion < MinGameVersionCompatible)
@@ -231,7 +233,6 @@ public class PlayerDataManager : MonoBehaviour
                         File.Delete(Application.persistentDataPath + Path.DirectorySeparatorChar + _fileName);
                     }
                 }
-                file.Close();
             }
         }
     }

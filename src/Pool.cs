@@ -135,8 +135,8 @@ public class Pool : MonoBehaviour
 	
 	public void Despawn (PoolItem poolItemToDespawn)
 	{
-		// Items this pool does not hold are ignored.
-		if(ItensOnPool.Contains(poolItemToDespawn))
+		// Items this pool does not hold, or that are not in use, are ignored.
+		if(ItensOnPool.Contains(poolItemToDespawn) && poolItemToDespawn.InUse)
 		{
 			if(poolItemToDespawn.OnDespawnDelegate != null)
 			{

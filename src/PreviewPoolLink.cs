@@ -46,8 +46,7 @@ public class PreviewPoolLink : MonoBehaviour {
 		this._building = this.BuildingPrefab.GetComponent<Building>();
 		
 		this._isExtractor = this._building.transform.GetComponent<Extractor>() != null;
-		// Both flags test for Extractor, so IsProducer always equals IsExtractor.
-		this._isProducer = this._building.transform.GetComponent<Extractor>() != null;
+		this._isProducer = this._building.transform.GetComponent<MaterialsProducer>() != null;
 	}
 	
 	public void Show()

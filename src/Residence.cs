@@ -78,8 +78,8 @@ public class Residence : MonoBehaviour {
 		
 		SoundEffectsManager.Shared.PlaySound(AudioClipName.ResidenceUpgrade);
 		
-		// The village level is overwritten by this residence's level, not taken as a maximum.
-		BuilderManager.Shared.VillageLevel = this.Level;
+		// The village level is the highest residence level.
+		BuilderManager.Shared.VillageLevel = Mathf.Max(BuilderManager.Shared.VillageLevel, this.Level);
 		BuilderManager.Shared.SetVillageLevel(true);
 		
 		this.SpawnCitizen(Vector3.zero);
@@ -90,7 +90,7 @@ public class Residence : MonoBehaviour {
 		this.CanUpgrade = false;
 		this.Level = level;
 		
-		BuilderManager.Shared.VillageLevel = this.Level;
+		BuilderManager.Shared.VillageLevel = Mathf.Max(BuilderManager.Shared.VillageLevel, this.Level);
 		BuilderManager.Shared.SetVillageLevel(false);
 		
 		this.ChangeResidenceMesh();

@@ -133,8 +133,8 @@ public class Resource : MonoBehaviour
 
 		TileType currentTileType = WorldManager.Shared.GetWorldData((int) transform.position.x, (int) transform.position.z).Status;
 		
-		// At least one of these two tests is always true, so the tiles are always marked.
-		if (currentTileType != TileType.BlockBuilding || currentTileType != TileType.BlockMovement)
+		// A tile that already blocks building or movement is left as it is.
+		if (currentTileType != TileType.BlockBuilding && currentTileType != TileType.BlockMovement)
 		{	
 			for (int i = minX; i <= maxX; i++)
 			{

@@ -18,7 +18,7 @@ public class StructuresManager : MonoBehaviour {
 
     void Awake()
     {
-        if(Shared != null)
+        if(Shared != null && Shared != this)
         {
             Destroy(gameObject);
             return;
@@ -33,7 +33,10 @@ public class StructuresManager : MonoBehaviour {
     /// <param name="building">Estrutura a ser construida</param>
     public static void SubscribeBuilding(Building building)
     {
-        // Lazy creation lets buildings subscribe before or after this manager's Awake.
+        // The manager is looked up and its list made lazily, so buildings can subscribe before or
+        // after this manager's Awake.
+        if (Shared == null)
+            Shared = FindObjectOfType<StructuresManager>();
         if (Shared._activeBuildings == null)
         {
             Shared._activeBuildings = new List<Building>();

@@ -183,6 +183,7 @@ public class Workplace : MonoBehaviour
         	ExitFromWork(citizen);
             citizen.Workplace = null;
             workers.Remove(citizen);
+            MaxProduction = false;
             PlayerDataManager.Shared.Data.SetWorkersAtWorkplace(this.building.UniqueID, this.workers.Count);
         }
 

@@ -61,9 +61,10 @@ public class WorldManager : MonoBehaviour
     {
         Debug.Log("Setuping World Data");
 
-        // Allocates 200 empty row slots; every WorldArray entry is null until it is assigned, and
-        // indexing Row on one of them throws.
+        // 200 rows of 200 empty tiles.
         WorldData = new WorldArray[200];
+        for (int x = 0; x < WorldData.Length; x++)
+            WorldData[x] = new WorldArray();
     }
 
     /// <summary>

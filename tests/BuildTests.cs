@@ -95,6 +95,7 @@ public class BuildTests : GameTest
         Run("click Producers", "wait 1");   // a category opens on its first building
         Assert.Contains(farm, Screen());
         Assert.Contains("preview: STRING_FARM at 110,100 blocked: no", Screen());
+        Assert.True(BuilderManager.Shared.CurrentBuilding.IsProducer);
         Run("swipe right", "wait 1");
         Assert.Contains(well, Screen());
         // A second change within the half-second cooldown is ignored.
@@ -113,6 +114,7 @@ public class BuildTests : GameTest
         Run("click Extractors", "wait 1");
         Assert.Contains("window BuildPanel: Title=\"Woodcutter\" Description=\"5 Wood / min\" Cost=\"1 Gold / min\"", Screen());
         Assert.Contains("preview: STRING_WOODCUTTER at 110,100 blocked: yes", Screen());
+        Assert.False(BuilderManager.Shared.CurrentBuilding.IsProducer);
         Stock[0] = 99;
         Run("click Residences", "wait 1");
         Assert.Contains("preview: STRING_RESIDENCE at 110,100 blocked: yes", Screen());

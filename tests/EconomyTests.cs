@@ -48,7 +48,7 @@ public class EconomyTests : GameTest
     }
 
     [Fact]
-    public void ANewResidenceBringsLevelPlusOneCitizensWhoWander()
+    public void ANewResidenceBringsLevelPlusOneRestedCitizensWhoWander()
     {
         var home = House();
         var citizens = CitizenManager.Shared.ActiveCitizens.ToList();
@@ -66,6 +66,12 @@ public class EconomyTests : GameTest
             for (int c = 0; c < 2; c++) moved[c] |= citizens[c].transform.position != start[c];
         }
         Assert.True(moved[0] && moved[1]);
+
+        // Citizens who leave with their house come back from the pool rested.
+        citizens.ForEach(c => c.Stamina = 100);
+        Run("tap 110 100", "wait 4", "click DeleteBuilding", "wait 1");
+        Build(110, 100, "Residences");
+        Assert.All(citizens, c => Assert.Equal((true, 340, 340), (c.gameObject.activeSelf, c.Stamina, c.MaxStamina)));
     }
 
     [Fact]
@@ -163,7 +169,7 @@ public class EconomyTests : GameTest
     }
 
     [Fact]
-    public void AStaffedFarmAddsItsGrainEachCycleWithAPopAndAFullFarmWorksHalfAsFastAgain()
+    public void AStaffedFarmAddsItsGrainEachCycleWithAPopAndOnlyAFullFarmWorksHalfAsFastAgain()
     {
         HouseAndFarm();
         Staff(104, 100, 1);
@@ -187,6 +193,15 @@ public class EconomyTests : GameTest
         Assert.Equal(2, farm.CurrentWorkers.Count);
         Assert.Equal(3f, Gain(), 1);
         Run("click RemoveWorker", "wait 0.1");
+        Assert.Equal(2f, Gain(), 1);
+
+        // A worker who leaves with his deleted house ends the bonus too.
+        Run("wait 0.5", "click AddWorker", "wait 6");
+        Assert.Equal(3f, Gain(), 1);
+        Run("tap 110 100", "wait 4", "click DeleteBuilding", "wait 1");
+        Build(110, 100, "Residences");
+        Staff(104, 100, 1);
+        Run("wait 6");
         Assert.Equal(2f, Gain(), 1);
     }
 
@@ -298,20 +313,24 @@ public class EconomyTests : GameTest
         Assert.Equal(1, first.Level);
 
         Consume(first, 2, 2);
+        Run("click Upgrade", "click CloseUpgradeWindow", "wait 0.6", "tap 110 100", "wait 3");
+        Consume(first, 3, 3, 2);
         Run("click Upgrade", "click CloseUpgradeWindow", "tap 116 100", "wait 3");
+        Assert.Equal(3, BuilderManager.Shared.VillageLevel);
         Consume(second, 2, 2);
         Run("click Upgrade");
         Assert.Equal(2, second.Level);
+        Assert.Equal(3, BuilderManager.Shared.VillageLevel);   // the highest residence's level stays
         Assert.DoesNotContain("window UpgradeWindow", Screen());
 
         Run("tap 110 92", "wait 5", "swipe up", "wait 1", "click Producers", "wait 1");
         var seen = new List<string>();
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < 6; i++)
         {
             seen.Add(Screen().Split('\n').First(l => l.StartsWith("preview:")).Split(' ')[1]);
             Run("swipe right", "wait 1");
         }
-        Assert.Equal(new[] { "STRING_FARM", "STRING_WELL", "STRING_PAPER_MILL", "STRING_FARM" }, seen);
+        Assert.Equal(new[] { "STRING_FARM", "STRING_WELL", "STRING_PAPER_MILL", "STRING_INK_MAKER", "STRING_MARBLE_MINE", "STRING_FARM" }, seen);
     }
 
     [Fact]

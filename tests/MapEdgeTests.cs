@@ -1,5 +1,6 @@
 // The grid's edges and the tiles that block: resources stamp the grid up to the last tile, and a
-// citizen's path search stays inside the map and starts only for tiles it can reach.
+// citizen's path search stays inside the map, starts only for tiles it can reach and ends on the
+// target's tile.
 using System.Diagnostics;
 using System.Linq;
 using UnityEngine;
@@ -43,5 +44,9 @@ public class MapEdgeTests : GameTest
         Assert.True(clock.ElapsedMilliseconds < 2000, "a search over the whole map took " + clock.ElapsedMilliseconds + " ms");
         Run("wait 2");
         Assert.Equal(new Vector3(tree.x + 2f, 0.5f, tree.z), citizen.transform.position);
+
+        // A target off the tiles' whole coordinates or height is reached tile by tile, on its tile.
+        var path = Pathfinder.Shared.FindPath(new Vector3(24f, 0.5f, 2f), new Vector3(24.4f, 0f, 6.3f));
+        Assert.Equal(Enumerable.Range(2, 5).Select(z => new Vector3(24f, 0.5f, z)), path);
     }
 }

@@ -304,9 +304,11 @@ public class EditorToolsTests : GameTest
         Assert.All(houses.ItensOnPool, i => Assert.False(i.InUse));
         Assert.Equal("Residence(instance_5)", houses.ItensOnPool[5].name);
 
-        world.SetupWorldData();
+        world.SetupWorldData();   // 200 rows of empty tiles, each of which can be set
         Assert.Equal(200, world.WorldData.Length);
-        Assert.All(world.WorldData, row => Assert.Null(row));
+        Assert.All(world.WorldData, row => Assert.All(row.Row, tile => Assert.Null(tile)));
+        world.SetWorldData(199, 199, TileType.Building);
+        Assert.Equal(TileType.Building, world.GetWorldData(199, 199).Status);
     }
 
     [Fact]

@@ -180,6 +180,7 @@ namespace UnityEngine
     {
         public const float Infinity = float.PositiveInfinity;
         public static float Abs(float f) => Math.Abs(f);
+        public static int Max(int a, int b) => Math.Max(a, b);
         internal static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;

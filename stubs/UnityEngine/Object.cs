@@ -43,6 +43,12 @@ namespace UnityEngine
             }
             return found.ToArray();
         }
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            var found = FindObjectsOfType<T>();
+            return found.Length > 0 ? found[0] : null;
+        }
     }
 
     public sealed class GameObject : Object
