@@ -152,8 +152,6 @@ public class Workplace : MonoBehaviour
 		{
 			result = workers[0];
 			RemoveWorker(result);
-			// Any removal drops the building below its maximum, so the production bonus ends.
-			MaxProduction = false;
 		}
 		else
 		{
@@ -183,6 +181,7 @@ public class Workplace : MonoBehaviour
         	ExitFromWork(citizen);
             citizen.Workplace = null;
             workers.Remove(citizen);
+            // Any removal drops the building below its maximum, so the production bonus ends.
             MaxProduction = false;
             PlayerDataManager.Shared.Data.SetWorkersAtWorkplace(this.building.UniqueID, this.workers.Count);
         }
