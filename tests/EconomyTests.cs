@@ -1,4 +1,4 @@
-// Issue 6: citizens, workers, production, needs and popularity, upgrades, taxes, the resources window,
+// Citizens, workers, production, needs and popularity, upgrades, taxes, the resources window,
 // winning and losing. Where a job would take game-minutes, the state that leads to it is set through the
 // scripts' public fields (stamina, popularity, stock, a residence's consumption timer, dig progress) and
 // the game's own code carries it the rest of the way.

@@ -1,4 +1,4 @@
-// Issue 4: the loader and title menu, new game, save and load, pause, sound, language, warnings and
+// The loader and title menu, new game, save and load, pause, sound, language, warnings and
 // the frame counter, run through the example's scenes and commands.
 using System;
 using System.IO;
