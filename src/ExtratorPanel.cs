@@ -88,12 +88,7 @@ public class ExtratorPanel : MonoBehaviour
 		
 		_extractor = extractor;
 		
-		Text title = Title;
-		
-		string extractorTitle = LanguageLoader.GetString(_extractor.Building.BuildingName);
-		
-		Title.text = extractorTitle;
-		title.text = extractorTitle;
+		Title.text = LanguageLoader.GetString(_extractor.Building.BuildingName);
 		
 		SetColor();
 		

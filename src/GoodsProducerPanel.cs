@@ -104,12 +104,7 @@ public class GoodsProducerPanel : MonoBehaviour
 		
 		_goodsProducer = goodsProducer;
 		
-		Text title = Title;
-		
-		string factoryTitle = LanguageLoader.GetString(_goodsProducer.Building.BuildingName);
-		
-		Title.text = factoryTitle;
-		title.text = factoryTitle;
+		Title.text = LanguageLoader.GetString(_goodsProducer.Building.BuildingName);
 		
 		SetMaterials();
 		SetGoodsIcon((int)_goodsProducer.Production.Type);

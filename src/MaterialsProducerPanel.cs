@@ -78,12 +78,7 @@ public class MaterialsProducerPanel : MonoBehaviour
 		
 		_materialsProducer = materialsProducer;
 		
-		Text title = Title;
-		
-		string factoryTitle = LanguageLoader.GetString(_materialsProducer.Building.BuildingName);
-		
-		Title.text = factoryTitle;
-		title.text = factoryTitle;
+		Title.text = LanguageLoader.GetString(_materialsProducer.Building.BuildingName);
 		
 		SetMaterial();
 		

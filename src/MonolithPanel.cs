@@ -73,12 +73,7 @@ public class MonolithPanel : MonoBehaviour
 		
 		_monolith = monolith;
 		
-		Text title = Title;
-		
-		string monolithTitle = LanguageLoader.GetString(_monolith.Building.BuildingName);
-		
-		Title.text = monolithTitle;
-		title.text = monolithTitle;
+		Title.text = LanguageLoader.GetString(_monolith.Building.BuildingName);
 		
 		UpdateProgressBar();
 		
