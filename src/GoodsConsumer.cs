@@ -92,12 +92,12 @@ public class GoodsConsumer : MonoBehaviour {
 	public float GetNeedsLevel(GoodsType goodsType)
 	{
 		int total = this.Demands[Owner.Level - 1].GoodsDemands[(int)goodsType];
-		int value = (int)ResourcesManager.Shared.CurrentGoods[(int)goodsType];
+		int value = ResourcesManager.Shared.CurrentGoods[(int)goodsType];
 		// Empty stock returns 0 before the zero-demand check, so a zero demand with no stock reads
 		// as 0 too.
 		if (value == 0) return 0f;
 		if (total == 0) return 1f;
-		float returnedValue = (float)value / (float)total;
+		float returnedValue = (float)value / total;
 		return returnedValue > 1 ? 1 : returnedValue;
 	}
 	

@@ -47,7 +47,7 @@ public class Monolith : Workplace {
 	{
 		// Speed scales 0 to 100 with onWork.Count / MaxWorkers; half the workers gives 50 ticks
 		// per second of accumulation.
-		this._explorationSpeed = Mathf.Lerp(0f, 100f, Mathf.InverseLerp(0f, (float)this.MaxWorkers, (float)this.onWork.Count));
+		this._explorationSpeed = Mathf.Lerp(0f, 100f, Mathf.InverseLerp(0f, this.MaxWorkers, this.onWork.Count));
 		this._elapsedTime += Time.deltaTime * this._explorationSpeed;
 		
 		if (_elapsedTime > 1f)

@@ -20,7 +20,7 @@ public class Pool : MonoBehaviour
 		// Each item's UniqueID equals its list index at creation time.
 		for(int i=0 ; i < PoolSize ; ++i)
 		{	
-			GameObject obj = Instantiate (ItemPrefab) as GameObject;
+			GameObject obj = Instantiate (ItemPrefab);
 			
 		    if(obj == null)
 		    {
@@ -105,7 +105,7 @@ public class Pool : MonoBehaviour
 		
 		// When no free item is left and the pool is not capped, it grows by one, set up as
 		// PopulatePool sets its items.
-		GameObject obj = Instantiate (ItemPrefab, spawnPosition, Quaternion.identity) as GameObject;
+		GameObject obj = Instantiate (ItemPrefab, spawnPosition, Quaternion.identity);
 		
 	    if(obj == null)
 	    {

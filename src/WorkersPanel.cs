@@ -63,7 +63,7 @@ public class WorkersPanel : MonoBehaviour
         }
         // Fill ranges from 0 to 1, e.g. 3 of 4 workers gives 0.75; a MaxWorkers of zero is not
         // guarded.
-        WorkersSlider.fillAmount = (float)_currentWorkplace.WorkersCount / (float)_currentWorkplace.MaxWorkers;
+        WorkersSlider.fillAmount = (float)_currentWorkplace.WorkersCount / _currentWorkplace.MaxWorkers;
     }
 
     public void OpenPanel(Workplace workplace)
