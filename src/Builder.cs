@@ -127,7 +127,7 @@ public class Builder : MonoBehaviour
                 _currentColor = BuildModeColor;
                 Animator.SetBool("Grow", true);
                 BuildPanel.ShowBuildPanel();
-                SoundEffectsManager.Shared.PlaySound(6);
+                SoundEffectsManager.Shared.PlaySound(AudioClipName.ResidenceUpgrade);
             }
         }
     }
@@ -142,7 +142,7 @@ public class Builder : MonoBehaviour
             Animator.SetBool("Grow", false);
             CheckTileStatus();
             BuildPanel.HideBuildPanel();
-            SoundEffectsManager.Shared.PlaySound(6);
+            SoundEffectsManager.Shared.PlaySound(AudioClipName.ResidenceUpgrade);
         }
     }
 

@@ -46,9 +46,9 @@ public class PlayerMovement : MonoBehaviour
 		targetPosition.x = ((int)targetPosition.x % 2 == 0) ? targetPosition.x : targetPosition.x - 1;
 		targetPosition.z = ((int)targetPosition.z % 2 == 0) ? targetPosition.z : targetPosition.z - 1;
 
-	    // Targets outside 0 to 199 on either axis are ignored.
-	    if ((targetPosition.x < 0 || targetPosition.x >= 200) ||
-		    (targetPosition.z < 0 || targetPosition.z >= 200))
+	    // Targets outside the world on either axis are ignored.
+	    if ((targetPosition.x < 0 || targetPosition.x >= WorldManager.Shared.WorldWidth) ||
+		    (targetPosition.z < 0 || targetPosition.z >= WorldManager.Shared.WorldHeight))
 	    {
 		    return;
 	    }
