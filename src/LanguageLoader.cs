@@ -77,11 +77,11 @@ public class LanguageLoader : MonoBehaviour
         xmlFile.LoadXml(StringFiles.text);
         // Reads nodes of the form /languages/<language code>/string with a name attribute; entries
         // without a name are skipped.
-        XmlNodeList allLanguages = xmlFile.SelectNodes("/languages/" + CurrentLanguage.ToString() + "/string[@name]");
+        XmlNodeList languageStrings = xmlFile.SelectNodes("/languages/" + CurrentLanguage.ToString() + "/string[@name]");
         
-        foreach (XmlNode lang in allLanguages)
+        foreach (XmlNode stringNode in languageStrings)
         {
-            _strings.Add(lang.Attributes["name"].Value, lang.InnerText);
+            _strings.Add(stringNode.Attributes["name"].Value, stringNode.InnerText);
         }              
     }
 

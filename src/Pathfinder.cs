@@ -83,27 +83,27 @@ public class Pathfinder : MonoBehaviour
 
         if (openList.Count > 0)
         {
-            float IShortestNode = Mathf.Infinity;
+            float shortestHeuristic = Mathf.Infinity;
             float nextHeuristic = 0;
 
             foreach (Node n in openList)
             {
                 nextHeuristic = Heuristic(n);
-                if (nextHeuristic <= IShortestNode)
+                if (nextHeuristic <= shortestHeuristic)
                 {
-                    if (nextHeuristic < IShortestNode)
+                    if (nextHeuristic < shortestHeuristic)
                     {
                         foundNode = true;
                         result = n;
-                        IShortestNode = nextHeuristic;
+                        shortestHeuristic = nextHeuristic;
                     }
-                    else if ((int)nextHeuristic == (int)IShortestNode)
+                    else if (nextHeuristic == shortestHeuristic)
                     {
                         if (n.DistanceTraveled > result.DistanceTraveled)
                         {
                             foundNode = true;
                             result = n;
-                            IShortestNode = nextHeuristic;
+                            shortestHeuristic = nextHeuristic;
                         }
                     }
                 }
@@ -167,8 +167,8 @@ public class Pathfinder : MonoBehaviour
     public int GetDistance(Vector3 pointA, Vector3 pointB)
     {
         int x = (int) Mathf.Abs(pointA.x - pointB.x);
-        int y = (int) Mathf.Abs(pointA.z - pointB.z);
-        return x + y;
+        int z = (int) Mathf.Abs(pointA.z - pointB.z);
+        return x + z;
     }
 
     private bool InList(List<Node> list, Vector3 point)

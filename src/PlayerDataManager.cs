@@ -146,33 +146,33 @@ public class PlayerDataManager : MonoBehaviour
 
     public void UpdateProductionAndConsumationLevel()
     {
-        var building = StructuresManager.Shared.GetBuildingList();
-        if (building != null)
+        var buildings = StructuresManager.Shared.GetBuildingList();
+        if (buildings != null)
         {
-            if (building.Count > 0)
+            if (buildings.Count > 0)
             {
-                for (int i = 0; i < building.Count; i++)
+                for (int i = 0; i < buildings.Count; i++)
                 {
-                    if (building[i].Type == BuildingType.Workshop)
+                    if (buildings[i].Type == BuildingType.Workshop)
                     {
-                        var workplace = building[i].transform.GetComponent<Workplace>();
+                        var workplace = buildings[i].transform.GetComponent<Workplace>();
                         if (workplace != null)
                         {
-                            if (Data.ActiveBuildings.ContainsKey(building[i].UniqueID))
+                            if (Data.ActiveBuildings.ContainsKey(buildings[i].UniqueID))
                             {
-                                Data.ActiveBuildings[building[i].UniqueID].Progress = workplace.ProductionProgress;
+                                Data.ActiveBuildings[buildings[i].UniqueID].Progress = workplace.ProductionProgress;
                             }
                         }
                     }
-                    else if (building[i].Type == BuildingType.Residence)
+                    else if (buildings[i].Type == BuildingType.Residence)
                     {
-                        var residence = building[i].transform.GetComponent<Residence>();
+                        var residence = buildings[i].transform.GetComponent<Residence>();
                         if (residence != null)
                         {
-                            if (Data.ActiveBuildings.ContainsKey(building[i].UniqueID))
+                            if (Data.ActiveBuildings.ContainsKey(buildings[i].UniqueID))
                             {
-                                Data.ActiveBuildings[building[i].UniqueID].Progress = residence.Progress;
-                                Data.ActiveBuildings[building[i].UniqueID].ResidenceLevel = residence.Level;
+                                Data.ActiveBuildings[buildings[i].UniqueID].Progress = residence.Progress;
+                                Data.ActiveBuildings[buildings[i].UniqueID].ResidenceLevel = residence.Level;
                             }
                         }
                     }
@@ -376,8 +376,8 @@ public class PlayerDataManager : MonoBehaviour
         {
             foreach (KeyValuePair<int, RawResourceData> pair in data.TreesRawResourceAmount)
             {
-                var sim = WorldManager.Shared.Trees.GetItemById(pair.Key);
-                var resource = sim.GetComponent<Resource>();
+                var tree = WorldManager.Shared.Trees.GetItemById(pair.Key);
+                var resource = tree.GetComponent<Resource>();
                 if (resource != null)
                 {
                     resource.SetupResource(pair.Value.Amount, pair.Value.RegenerationTime);
@@ -390,8 +390,8 @@ public class PlayerDataManager : MonoBehaviour
         {
             foreach (KeyValuePair<int, RawResourceData> pair in data.StonesRawResourceAmount)
             {
-                var sim = WorldManager.Shared.Stones.GetItemById(pair.Key);
-                var resource = sim.GetComponent<Resource>();
+                var stone = WorldManager.Shared.Stones.GetItemById(pair.Key);
+                var resource = stone.GetComponent<Resource>();
                 if (resource != null)
                 {
                     resource.SetupResource(pair.Value.Amount, pair.Value.RegenerationTime);

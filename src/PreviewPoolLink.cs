@@ -15,7 +15,7 @@ public class PreviewPoolLink : MonoBehaviour {
 	private Building _building;
 	private Animator _animator;
 	
-	private MeshRenderer[] _meshRenderer;
+	private MeshRenderer[] _meshRenderers;
 	
 	private bool _isExtractor = false;
 	private bool _isProducer = false;
@@ -32,11 +32,11 @@ public class PreviewPoolLink : MonoBehaviour {
 		this._animator = this.transform.GetComponent<Animator>();
 		// Only the direct children of the first child are collected; each must carry a
 		// MeshRenderer or Blocked will fail on it.
-		this._meshRenderer = new MeshRenderer[this.transform.GetChild(0).childCount];
+		this._meshRenderers = new MeshRenderer[this.transform.GetChild(0).childCount];
 		
-		for (int i = 0; i < this._meshRenderer.Length; i++)
+		for (int i = 0; i < this._meshRenderers.Length; i++)
 		{
-			this._meshRenderer[i] = this.transform.GetChild(0).GetChild(i).GetComponent<MeshRenderer>();
+			this._meshRenderers[i] = this.transform.GetChild(0).GetChild(i).GetComponent<MeshRenderer>();
 		}
 	}
 	
@@ -70,16 +70,16 @@ public class PreviewPoolLink : MonoBehaviour {
 	{
 		if (value)
 		{
-			for (int i = 0; i < _meshRenderer.Length; i++)
+			for (int i = 0; i < _meshRenderers.Length; i++)
 			{
 				// Accessing material creates a per-renderer material instance, so tint changes do
 				// not reach the shared asset.
-				this._meshRenderer[i].GetComponent<Renderer>().material.color = this.BlockedColor;
+				this._meshRenderers[i].GetComponent<Renderer>().material.color = this.BlockedColor;
 			}
 		} else {
-			for (int i = 0; i < _meshRenderer.Length; i++)
+			for (int i = 0; i < _meshRenderers.Length; i++)
 			{
-				this._meshRenderer[i].GetComponent<Renderer>().material.color = Color.white;
+				this._meshRenderers[i].GetComponent<Renderer>().material.color = Color.white;
 			}
 		}
 	}

@@ -144,8 +144,8 @@ public class Resource : MonoBehaviour
 					{
 						// A Green resource blocks building on its own tile; any other type blocks
 						// movement.
-						TileType item = (ResourceType == ResourceType.Green) ? TileType.BlockBuilding : TileType.BlockMovement;
-						WorldManager.Shared.SetWorldData((int) transform.position.x, (int) transform.position.z, item);
+						TileType tileType = (ResourceType == ResourceType.Green) ? TileType.BlockBuilding : TileType.BlockMovement;
+						WorldManager.Shared.SetWorldData((int) transform.position.x, (int) transform.position.z, tileType);
 						continue;
 					}
 					

@@ -21,12 +21,12 @@ public class TextureMovement : MonoBehaviour {
 	void FixedUpdate () {
 
         //Altera a textura dinamicamente no eixo x e eixo y respectivaemnte a velocidade atribuida
-        float offset = Time.time * VerticalSpeed;
+        float verticalOffset = Time.time * VerticalSpeed;
         // Vertical offset is negated, so a positive VerticalSpeed scrolls the texture the other
         // way.
-        float offset2 = Time.time * HorizontalSpeed;
+        float horizontalOffset = Time.time * HorizontalSpeed;
         // The speed is multiplied by total time rather than added up per step, so the offset
         // depends only on elapsed time and grows without bound.
-        GetComponent<Renderer>().material.mainTextureOffset = new Vector2(offset2, -offset);
+        GetComponent<Renderer>().material.mainTextureOffset = new Vector2(horizontalOffset, -verticalOffset);
 	}
 }

@@ -12,15 +12,15 @@ public class WorldData
 	
 	public Vector3 position { get { return new Vector3 (X * 2, 0, Z * 2); } }
 	
-	public WorldData(int x, int z, TileType item)
+	public WorldData(int x, int z, TileType status)
 	{
 		X = x;
 		Z = z;
 		
 		// With Nothing, Status keeps its field default.
-		if (item != TileType.Nothing)
+		if (status != TileType.Nothing)
 		{
-			Status = item;
+			Status = status;
 		}
 	}
 }
