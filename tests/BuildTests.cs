@@ -115,7 +115,7 @@ public class BuildTests : GameTest
         Assert.Contains("window BuildPanel: Title=\"Woodcutter\" Description=\"5 Wood / min\" Cost=\"1 Gold / min\"", Screen());
         Assert.Contains("preview: STRING_WOODCUTTER at 110,100 blocked: yes", Screen());
         Assert.False(BuilderManager.Shared.CurrentBuilding.IsProducer);
-        Stock[0] = 99;
+        Stock[(int)ResourceType.Yellow] = 99;
         Run("click Residences", "wait 1");
         Assert.Contains("preview: STRING_RESIDENCE at 110,100 blocked: yes", Screen());
     }
@@ -203,22 +203,22 @@ public class BuildTests : GameTest
 
         // Unstaffed it takes nothing; staffed, 5 wood each 10 s.
         Run("tap 102 90", "wait 12");
-        Assert.Equal(1350, Stock[1]);
+        Assert.Equal(1350, Stock[(int)ResourceType.Green]);
         Assert.Contains("window ExtratorPanel: Title=\"Woodcutter\" Progress=0%", Screen());
         Run("click AddWorker", "wait 15");
         Assert.Contains("building STRING_WOODCUTTER (Woodcutter) at 102,90 workers 1/1 working", Screen());
         Run("wait " + (10.5f - woodcutter.ProductionProgress).ToString(CultureInfo.InvariantCulture));
-        int wood = Stock[1];
+        int wood = Stock[(int)ResourceType.Green];
         Assert.Equal(60 - tree.GetCurrentAmount(), wood - 1350);
         Run("wait 10");
-        Assert.Equal(wood + 5, Stock[1]);
+        Assert.Equal(wood + 5, Stock[(int)ResourceType.Green]);
 
         // Five left: the next cut depletes the tree, which regrows after its TimeToRegenerate.
         tree.TimeToRegenerate = 30f;
         tree.GetResource(tree.GetCurrentAmount() - 5);
         Run("wait 10.5", "wait 15");
         var screen = Screen();
-        Assert.Equal(wood + 10, Stock[1]);
+        Assert.Equal(wood + 10, Stock[(int)ResourceType.Green]);
         Assert.Contains("trees: 257 (1 depleted)", screen);
         Assert.True(tree.DepletedMesh.gameObject.activeSelf);
         Assert.False(tree.NormalMesh.gameObject.activeSelf);

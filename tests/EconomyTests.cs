@@ -342,9 +342,9 @@ public class EconomyTests : GameTest
         void ToNextTax() => Run("wait " + ((1f - res.YellowCurrentProduction) * 60f - 0.5f).ToString(CultureInfo.InvariantCulture));
 
         ToNextTax();
-        int yellow = res.CurrentResources[0];
+        int yellow = res.CurrentResources[(int)ResourceType.Yellow];
         Run("wait 1");
-        Assert.Equal(yellow + 10 - 2, res.CurrentResources[0]);
+        Assert.Equal(yellow + 10 - 2, res.CurrentResources[(int)ResourceType.Yellow]);
         Assert.Equal("Money", sound.clip.name);
         Assert.Contains("resources: " + (yellow + 8) + " ", Screen());
 
@@ -352,9 +352,9 @@ public class EconomyTests : GameTest
         Assert.DoesNotContain("STRING_FARM", Screen());
         home.Level = 2;
         ToNextTax();
-        yellow = res.CurrentResources[0];
+        yellow = res.CurrentResources[(int)ResourceType.Yellow];
         Run("wait 1");
-        Assert.Equal(yellow + 20, res.CurrentResources[0]);
+        Assert.Equal(yellow + 20, res.CurrentResources[(int)ResourceType.Yellow]);
     }
 
     [Fact]

@@ -144,10 +144,10 @@ public class TitleAndSaveTests : GameTest
         ResourcesManager.AddRawMaterial(MaterialType.Paper, 7);
         ResourcesManager.AddGoods(GoodsType.Drink, 4);
         PopularityManager.Shared.PopularityLevel = 73;
-        var tree = WorldManager.Shared.Trees.ItensOnPool.FindIndex(i => i.InUse);
-        WorldManager.Shared.Trees.ItensOnPool[tree].GetComponent<Resource>().SetupResource(0, 100f);
+        var treeIndex = WorldManager.Shared.Trees.ItensOnPool.FindIndex(i => i.InUse);
+        WorldManager.Shared.Trees.ItensOnPool[treeIndex].GetComponent<Resource>().SetupResource(0, 100f);
         var quarry = Find<Extractor>();
-        var stone = quarry.CurrentResourceIndex;
+        var stoneIndex = quarry.CurrentResourceIndex;
         quarry.CurrentResource.GetResource(30);
         TutorialSystem.Shared.SetTutorial(true);
         TutorialSystem.Shared.CurrentTutorial = 6;
@@ -169,9 +169,9 @@ public class TitleAndSaveTests : GameTest
         Assert.Contains("building STRING_QUARRY (Quarry) at 110,106 workers 1/1", after);
         Assert.Equal(7, ResourcesManager.Shared.CurrentRawMaterial[(int)MaterialType.Paper]);
         Assert.Equal(4, ResourcesManager.Shared.CurrentGoods[(int)GoodsType.Drink]);
-        Assert.InRange(WorldManager.Shared.Trees.ItensOnPool[tree].GetComponent<Resource>().RegenerationTime, 100f, 101f);
+        Assert.InRange(WorldManager.Shared.Trees.ItensOnPool[treeIndex].GetComponent<Resource>().RegenerationTime, 100f, 101f);
         quarry = Find<Extractor>();
-        Assert.Equal(stone, quarry.CurrentResourceIndex);
+        Assert.Equal(stoneIndex, quarry.CurrentResourceIndex);
         Assert.Equal(50, quarry.CurrentResource.GetCurrentAmount());
         Assert.InRange(quarry.GetComponent<Workplace>().ProductionProgress, progress[0], progress[0] + 0.2f);
         Assert.InRange(Find<Residence>().Progress, progress[1], progress[1] + 0.2f);
@@ -312,8 +312,8 @@ public class TitleAndSaveTests : GameTest
     public void TheFrameCounterShowsThirtyFramesASecondAtFullSpeedAndLeavesPausedFramesOut()
     {
         NewGame();
-        Assert.Contains("frame counter: " + 30f.ToString("0.00") + " FPS", Screen());
+        Assert.Contains("frame counter: " + Example.Session.FramesPerSecond.ToString("0.00") + " FPS", Screen());
         Run("click Options", "wait 2", "click Options", "wait 0.6");
-        Assert.Contains("frame counter: " + 30f.ToString("0.00") + " FPS", Screen());
+        Assert.Contains("frame counter: " + Example.Session.FramesPerSecond.ToString("0.00") + " FPS", Screen());
     }
 }
