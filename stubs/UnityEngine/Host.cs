@@ -249,7 +249,7 @@ namespace UnityEngine
             if (c is MonoBehaviour mb) Routines.StopAll(mb);
         }
 
-        // Drops destroyed entries from the per-frame lists (only between frames' phases).
+        // Drops destroyed entries from the per-frame lists (only at the end of a frame).
         static void Sweep()
         {
             Routines.Sweep();

@@ -126,15 +126,15 @@ namespace UnityEngine
         {
             var g = self.gameObject;
             if (g.destroyed || !g.activeH) return;
-            Collision col = null;
+            Collision collision = null;
             var cs = g.components;
             for (int i = 0; i < cs.Count; i++)
             {
                 if (!(cs[i] is MonoBehaviour mb) || mb.destroyed) continue;
                 var m = enter ? mb.msgs.Enter : mb.msgs.Exit;
                 if (m == null) continue;
-                col ??= new Collision { collider = other };
-                try { m(mb, col); } catch (Exception e) { Host.LogException(e); }
+                collision ??= new Collision { collider = other };
+                try { m(mb, collision); } catch (Exception e) { Host.LogException(e); }
             }
         }
 

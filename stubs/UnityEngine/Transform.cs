@@ -32,7 +32,7 @@ namespace UnityEngine
 
         internal Vector3 lossyScale => parentT is null ? ls : Vector3.Scale(parentT.lossyScale, ls);
 
-        // Setting forward turns the transform to look along it, keeping world up as its up.
+        // Setting forward turns the transform to look along it, its up as close to world up as it can be.
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
