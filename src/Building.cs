@@ -167,7 +167,7 @@ public class Building : MonoBehaviour {
 	
 	private void SetupYellowExpense()
 	{
-		ResourcesManager.SetYellowExpense(-YellowExpense);
+		ResourcesManager.AddYellowExpense(-YellowExpense);
 	}
 	
 	// Actions -/
@@ -229,6 +229,6 @@ public class Building : MonoBehaviour {
 	
 	private void RemoveYellowExpense()
 	{
-		ResourcesManager.SetYellowExpense(YellowExpense);
+		ResourcesManager.AddYellowExpense(YellowExpense);
 	}
 }

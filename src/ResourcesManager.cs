@@ -190,15 +190,14 @@ public class ResourcesManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Metodo para setar custos de uso de moeda amarela
+    /// Metodo para adicionar custos de uso de moeda amarela
     /// </summary>
     /// <param name='expense'>
     /// Custo de Uso de Moedas Amarelas
     /// </param>
-    public static void SetYellowExpense(int expense)
+    public static void AddYellowExpense(int expense)
     {
-        // Despite the name, this adds to the running expense total instead of replacing it; a
-        // negative value lowers it.
+        // Adds to the running expense total instead of replacing it; a negative value lowers it.
         Shared._yellowExpense += expense;
     }
 
